@@ -1,0 +1,9 @@
+namespace talreZa.Commerce.App.Services;
+
+public enum ErrorSeverity
+{
+    Low,
+    Medium,
+    Critical,
+    Fatal
+}

@@ -1,0 +1,7 @@
+using System.Runtime.CompilerServices;
+using Microsoft.Maui.Controls;
+
+namespace talreZa.Commerce.App
+{
+    public partial class TabbedPage : ContentPage { }
+}

@@ -1,0 +1,408 @@
+using CommunityToolkit.Mvvm.Messaging;
+using Microsoft.Maui.Handlers;
+using Microsoft.Maui.Networking;
+using Microsoft.Maui.Platform;
+using talreZa.Commerce.App.Common;
+using talreZa.Commerce.App.Models;
+using talreZa.Commerce.App.Services;
+using talreZa.Commerce.App.ViewModels;
+using talreZa.Commerce.App.Views;
+using Syncfusion.Maui.TabView;
+using System;
+using System.Linq;
+
+namespace talreZa.Commerce.App;
+public partial class TabbedPage : ContentPage
+{
+    int count = 0;
+    IPlatformMethods _platformMethods;
+    ISettingsService _settingsService;
+    public TabbedPage()
+	{
+        _platformMethods = ServiceHelper.GetService<IPlatformMethods>();
+        _settingsService = ServiceHelper.GetService<ISettingsService>();
+        InitializeComponent();
+        NavigationPage.SetHasNavigationBar(this, false);
+        // Assumes the first merged dictionary defines BackgroundPrimary. If the key is missing,
+        // the indexer throws.
+        var color = (Application.Current.Resources.MergedDictionaries.FirstOrDefault()["BackgroundPrimary"] as Color);
+        ((TabbedPageViewModel)BindingContext).SetWebViewBackgroundColor(color);
+    }
+    public void AddMessage(string title, string messageBody)
+    {
+        MainThread.BeginInvokeOnMainThread(async () => await DisplayAlert(title, messageBody, "OK"));
+    }
+    protected override void OnAppearing()
+    {
+        // Restore the last tab before colouring, because SetContentTabview branches on
+        // SelectedIndex.
+        navTab.SelectedIndex = Settings.CurrentSelectedTabIndex;
+        ((TabbedPageViewModel)BindingContext).UserAuthenticated = Settings.IsLoggedIn;
+        SetTabViewItemColor();
+        SetContentTabview();
+        // This is set on every appearance, so the first appearance ends the first-installation
+        // state.
+        Settings.FirstInstallation = false;
+        // With no network, both the version check and the settings reload are skipped.
+        if (Connectivity.NetworkAccess == NetworkAccess.None)
+        {
+            return;
+        }
+
+        // The version check runs once. The flag is cleared before checking, so a later appearance
+        // won't prompt again even if the check or the dialog fails.
+        if (Settings.RunCheckVersion)
+        {
+            Settings.RunCheckVersion = false;
+            if (_platformMethods.NewVersionAvailable())
+            {
+                if (!Settings.ForceUpgradeApp)
+                {
+                    ((TabbedPageViewModel)BindingContext).HeaderUpdateText = "New Version Available";
+                    ((TabbedPageViewModel)BindingContext).ContentUpdateText = "You are not running the latest version of this app. Do you want to update now?";
+                }
+                else
+                {
+                    ((TabbedPageViewModel)BindingContext).HeaderUpdateText = "New Version Available - Upgrade Required";
+                    ((TabbedPageViewModel)BindingContext).ContentUpdateText = "You must update this app to the latest version to continue using it. Do you want to update now?";
+                }
+
+                ((TabbedPageViewModel)BindingContext).DisplayUpdateMessage = true;
+            }
+        }
+
+        _settingsService.ReloadSettingFromAPIService();
+    }
+
+    protected override bool OnBackButtonPressed()
+    {
+        var exit = false;
+        // The exit prompt appears only on the first tab while the tab view is visible.
+        if (navTab.IsVisible && navTab.SelectedIndex == 0)
+        {
+            exit = true;
+        }
+        if (exit)
+        {
+            // DisplayAlert is awaited inside a main-thread callback so that this override can
+            // return synchronously.
+            MainThread.BeginInvokeOnMainThread(async () =>
+            {
+                var result = await DisplayAlert("Exit", "Do you really want to exit?", "Yes", "No");
+                if (result)
+                {
+                    _platformMethods.CloseApp();
+                }
+            });
+        }
+        // Always returns true, so the system never handles Back itself. The app closes only
+        // through CloseApp after the user confirms.
+        return true;
+    }
+    public void SetTabviewIndex(int index)
+    {
+        // Only index 0 restores the saved tab. Any other index is ignored.
+        if (index == 0)
+        {
+            navTab.SelectedIndex = Settings.CurrentSelectedTabIndex;
+        }
+    }
+    /// <summary>
+    /// This is async void, so an exception from LoadTopic can't be caught by callers, and callers
+    /// carry on before the topic finishes loading.
+    /// </summary>
+    public async void SetContentTabview()
+    {
+        var res = Application.Current.Resources.MergedDictionaries.FirstOrDefault();
+        var tabIconImageActive = res["TabIconImageActive"] as Color;
+        var tabIconCaptionActive = res["TabIconCaptionActive"] as Color;
+        // Colours the caption of the stored tab index, not navTab.SelectedIndex. OnAppearing and
+        // the tap handler both set the two to the same value before this runs.
+        navTab.Items[Settings.CurrentSelectedTabIndex].TextColor = tabIconCaptionActive;
+        if (!string.IsNullOrEmpty(Settings.NewSpecial))
+        {
+            Settings.Special = Settings.NewSpecial;
+        }
+        if (!string.IsNullOrEmpty(Settings.NewAboutUs))
+        {
+            Settings.AboutUs = Settings.NewAboutUs;
+        }
+        switch (navTab.SelectedIndex)
+        {
+            case 1:
+                if (!Settings.EnableXpressOrdering)
+                {
+                    // The Specials icon may live in any merged dictionary. A missing key throws
+                    // KeyNotFoundException, and the cast can give null, which throws on
+                    // assignment. Either way the catch moves on to the next dictionary, and the
+                    // first dictionary that has the key wins.
+                    foreach (var resource in Application.Current.Resources.MergedDictionaries)
+                    {
+                        try
+                        {
+                            (resource["TabIconSpecials"] as FontImageSource).Color = tabIconImageActive;
+                            break;
+                        }
+                        catch { }
+                    }
+                    // This assumes tab 1 hosts a SpecialMainPage. If it doesn't, the 'as' casts
+                    // give null and LoadSpecials throws.
+                    var vm = ((navTab.Items[1].Content as SpecialMainPage).BindingContext as SpecialMainPageViewModel);
+                    // Remove badge count for Specials tab
+                    ((TabbedPageViewModel)BindingContext).SpecialBadgeText = string.Empty;
+                    vm.LoadSpecials();
+                }
+
+                SetSettingIconBackgroundColor(false);
+                break;
+            case 2:
+                if (!Settings.EnableXpressOrdering)
+                {
+                    // Reset tab appearance colors
+                    foreach (var resource in Application.Current.Resources.MergedDictionaries)
+                    {
+                        try
+                        {
+                            (resource["TabIconAboutUs"] as FontImageSource).Color = tabIconImageActive;
+                            break;
+                        }
+                        catch { }
+                    }
+                    // Load About Us Topic
+                    var vm = (navTab.Items[2].Content as AboutMainPage).BindingContext as AboutMainPageViewModel;
+                    vm.LoadAboutUs();
+                    if (Settings.IsLoggedIn)
+                    {
+                        // Set Settings icon background color
+                        SetSettingIconBackgroundColor(false);
+                    }
+                    else
+                    {
+                        // Set About Us icon background color
+                        SetSettingIconBackgroundColor(true);
+                    }
+                }
+                break;
+            case 3:
+                break;
+            // When Home tab is clicked
+            case 0:
+            default:
+                // Reset tab appearance colors
+                foreach (var resource in Application.Current.Resources.MergedDictionaries)
+                {
+                    try
+                    {
+                        (resource["TabIconHome"] as FontImageSource).Color = tabIconImageActive;
+                        break;
+                    }
+                    catch { }
+                }
+                if (!Settings.IsLoggedIn)
+                {
+                    // Reload Claim Code and BarCode view when Tab view is changed to Home            
+                    WeakReferenceMessenger.Default.Send<PageNavigationMessage>(new PageNavigationMessage(PageState.Home));
+                }
+                else
+                {
+                    // Reload Redemption view when Tab view is changed to Home
+                    WeakReferenceMessenger.Default.Send<PageNavigationMessage>(new PageNavigationMessage(PageState.Loyalty));
+                }
+                SetSettingIconBackgroundColor(false);
+                break;
+        }
+        // Runs after every branch, including case 3, which does nothing else.
+        await ((TabbedPageViewModel)BindingContext).LoadTopic();
+    }
+
+    public void SetTabViewItemColor()
+    {
+        var imageColorDefault = Application.Current.Resources.MergedDictionaries.FirstOrDefault()["TabIconImageDefault"] as Color;
+        ;
+        var captionColorDefault = Application.Current.Resources.MergedDictionaries.FirstOrDefault()["TabIconCaptionDefault"] as Color;
+        ;
+        // Reset tab view caption colors
+        foreach (var item in navTab.Items)
+        {
+            // The selected item keeps its caption colour, and SetContentTabview then sets it to
+            // the active colour.
+            if (!item.IsSelected)
+            {
+                item.TextColor = captionColorDefault;
+            }
+        }
+        // One pass resets all four icons in the first dictionary that has every key. If a
+        // dictionary lacks any key, the loop moves on to the next one, so an icon set earlier in
+        // this pass may be set again.
+        foreach (var resource in Application.Current.Resources.MergedDictionaries)
+        {
+            try
+            {
+                FontImageSource home = resource["TabIconHome"] as FontImageSource;
+                if (home != null)
+                {
+					home.Color = imageColorDefault;
+                }
+                FontImageSource specials = resource["TabIconSpecials"] as FontImageSource;
+                if (specials != null)
+                {
+					specials.Color = imageColorDefault;
+                }
+                FontImageSource about = resource["TabIconAboutUs"] as FontImageSource;
+                if (about != null)
+                {
+					about.Color = imageColorDefault;
+                }
+                FontImageSource settings = resource["TabIconSettings"] as FontImageSource;
+                if (settings != null)
+                {
+					settings.Color = imageColorDefault;
+                }
+                break;
+            }
+            catch
+            {
+            }
+        }
+    }
+
+    // When tab item is tapped
+    private void navTab_TabItemTapped(object sender, TabItemTappedEventArgs e)
+    {
+        // Remember last selected tab item
+        Settings.CurrentSelectedTabIndex = Convert.ToInt32(navTab.SelectedIndex);
+
+        // Set WebView background color to app body color
+        var backgroundColor = (Application.Current.Resources.MergedDictionaries.FirstOrDefault()["BackgroundPrimary"] as Color);
+        ((TabbedPageViewModel)BindingContext).SetWebViewBackgroundColor(backgroundColor);
+
+        // Reset all tabs to their defaults first, then highlight the chosen one. Reversing the
+        // order would wipe the highlight.
+        SetTabViewItemColor();
+        // Set selected tab item color and change content page
+        SetContentTabview();
+    }
+
+    private void TapGestureRecognizer_Tapped(object sender, TappedEventArgs e)
+    {
+        // Tapping the settings area acts as a selection only when the user is logged in.
+        if (Settings.IsLoggedIn && sender is Grid)
+        {
+            SetTabViewAboutUsColor();
+            SetSettingIconBackgroundColor(true);
+        }
+    }
+
+    private void SetSettingIconBackgroundColor(bool selected)
+    {
+        // All of these colours come from the first merged dictionary only, while the icons are
+        // searched for across every dictionary.
+        var res = Application.Current.Resources.MergedDictionaries.FirstOrDefault();
+        var backgroundColor = res["FooterBackgroud"] as Color;
+        var tabIconLightColor = res["TabIconImageActive"] as Color;
+        // Set default indicator (non-Settings) background color
+        navTab.IndicatorBackground = (res["FooterSelected"] as Color);
+        if (selected)
+        {
+            // While logged out, the footer background is left alone, but the Settings icon is
+            // still coloured as selected.
+            if (Settings.IsLoggedIn)
+            {
+                // Select Settings button
+                // Set Settings background color
+                backgroundColor = res["FooterSelected"] as Color;
+                // Set default indicator (non-Settings) background color
+                navTab.IndicatorBackground = (res["FooterBackgroud"] as Color);
+                var tabIconCaption = res["TabIconCaptionDefault"] as Color;
+                // Clear tab view selection
+                foreach (var item in navTab.Items)
+                {
+                    item.TextColor = tabIconCaption;
+                }
+            }
+            // Set Settings icon to 'selected'
+            foreach (var resource in Application.Current.Resources.MergedDictionaries)
+            {
+                try
+                {
+                    (resource["TabIconSettings"] as FontImageSource).Color = tabIconLightColor;
+                    break;
+                }
+                catch
+                { }
+            }
+        }
+        
+        if (Settings.IsLoggedIn)
+        {
+            // Set Settings background color
+            settingIcon.BackgroundColor = backgroundColor;            
+        }
+        else
+        {
+            // Set Settings background color
+            settingIcon.BackgroundColor = backgroundColor;
+            // For when About Us tab is open
+            if ((!Settings.EnableXpressOrdering && navTab.SelectedIndex == 2) ||
+                (Settings.EnableXpressOrdering && navTab.SelectedIndex == 3))
+            {
+                settingIcon.BackgroundColor = res["FooterSelected"] as Color;
+            }
+        }        
+    }
+
+    private void SetTabViewAboutUsColor()
+    {
+        var res = Application.Current.Resources.MergedDictionaries.FirstOrDefault();
+        var imageColorDefault = res["TabIconImageDefault"] as Color;
+        var captionColorDefault = res["TabIconCaptionDefault"] as Color;
+        // The About Us tab index depends on Xpress ordering, the same as in
+        // SetSettingIconBackgroundColor.
+        if (!Settings.EnableXpressOrdering)
+        {
+            navTab.Items[2].TextColor = captionColorDefault;
+        }
+        else
+        {
+            navTab.Items[3].TextColor = captionColorDefault;
+        }
+        foreach (var resource in Application.Current.Resources.MergedDictionaries)
+        {
+            try
+            {
+                FontImageSource home = resource["TabIconHome"] as FontImageSource;
+                if (home != null)
+                {
+                    home.Color = imageColorDefault;
+                }
+                FontImageSource specials = resource["TabIconSpecials"] as FontImageSource;
+                if (specials != null)
+                {
+                    specials.Color = imageColorDefault;
+                }
+                FontImageSource about = resource["TabIconAboutUs"] as FontImageSource;
+                if (about != null)
+                {
+                    about.Color = imageColorDefault;
+                }
+                FontImageSource settings = resource["TabIconSettings"] as FontImageSource;
+                if (settings != null)
+                {
+                    settings.Color = imageColorDefault;
+                }
+                break;
+            }
+            catch { }
+        }
+    }
+
+    private void SetWebViewBackgroundColor()
+    {
+        // The mapping is registered under a fixed key, so each call appends another mapping for
+        // every WebView handler.
+        WebViewHandler.Mapper.AppendToMapping("WebViewCustomisation", (handler, view) =>
+        {
+            Utility.ToNativeColor(Application.Current.Resources.MergedDictionaries.FirstOrDefault()["BackgroundPrimary"] as Color);
+        });
+    }
+}

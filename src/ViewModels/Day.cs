@@ -1,0 +1,12 @@
+namespace talreZa.Commerce.App.ViewModels;
+
+public enum Day
+{
+    Monday = 0,
+    Tuesday,
+    Wednesday,
+    Thursday,
+    Friday,
+    Saturday,
+    Sunday
+}

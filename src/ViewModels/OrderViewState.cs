@@ -1,0 +1,14 @@
+namespace talreZa.Commerce.App.ViewModels;
+
+public enum OrderViewState
+{
+    CatalogView,
+    OrderView,
+    CartView,
+    CheckoutView,
+    PaymentView,
+    OrderViewSelected,
+    UpdateCartItem,
+    CheckoutViewOnCancelPayment,
+    CheckoutViewOnPendingOrder
+}

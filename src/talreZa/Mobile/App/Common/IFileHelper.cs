@@ -1,0 +1,6 @@
+namespace talreZa.Mobile.App.Common;
+
+public interface IFileHelper
+{
+    string GetLocalFilePath(string filename);
+}
