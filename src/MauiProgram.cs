@@ -75,6 +75,8 @@ public static class MauiProgram
         builder.Services.AddSingleton<ISettingsService, SettingsService>();
         builder.Services.AddSingleton<IShoppingCartService, ShoppingCartService>();
         builder.Services.AddSingleton<IPlatformMethods, PlatformService>();
+        DependencyService.Register<IPlatformMethods, PlatformService>();
+        DependencyService.Register<ShoppingCartService>();
 
         return builder;
     }

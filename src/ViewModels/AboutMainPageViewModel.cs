@@ -66,8 +66,8 @@ public class AboutMainPageViewModel : BaseViewModel
     }
 
     /// <summary>
-    /// Settings and Main are checked separately; any other page state leaves both children
-    /// unchanged.
+    /// Settings and Main are checked separately; Home (sent after log out, clear data and delete
+    /// account) returns to the first tab as Main does.
     /// </summary>
     private void OnMessageReceived(PageState value)
     {
@@ -76,7 +76,7 @@ public class AboutMainPageViewModel : BaseViewModel
             AboutViewModel.Active = false;
             SettingsViewModel.Active = true;
         }
-        if (value == PageState.Main)
+        if (value == PageState.Main || value == PageState.Home)
         {
             AboutViewModel.Active = false;
             SettingsViewModel.Active = false;

@@ -280,8 +280,8 @@ namespace talreZa.Commerce.App.ViewModels
                             // This placeholder stays until LoadCustomerInfo replaces it.
                             CustomerViewModel.LoyaltyPointTitle = "Updating points balance, please wait";
                             // The stored user id wins. Otherwise the freshly verified user's
-                            // customer id is used, which throws if no user was verified.
-                            CustomerViewModel.BarcodeText = string.IsNullOrEmpty(Settings.UserId) ? verifiedUser.CustomerId : Settings.UserId; 
+                            // customer id is used, or none if no user was verified.
+                            CustomerViewModel.BarcodeText = string.IsNullOrEmpty(Settings.UserId) ? verifiedUser?.CustomerId : Settings.UserId; 
                             CustomerViewModel.LoadCustomerInfo().WaitAsync(timeout);
                         }
 
