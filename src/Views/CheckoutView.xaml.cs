@@ -1,4 +1,3 @@
-using talreZa.Commerce.App.Shared.Models;
 using talreZa.Commerce.App.ViewModels;
 using Microsoft.Maui.Controls;
 using Syncfusion.Maui.Picker;

@@ -1,8 +1,9 @@
 namespace talreZa.Commerce.App.Resources.Styles
 {
-    [global::Microsoft.Maui.Controls.Xaml.XamlFilePathAttribute("Resources\\Styles\\SmallDevicesStyle.xaml")]
     public partial class SmallDevicesStyle : global::Microsoft.Maui.Controls.ResourceDictionary
     {
+        public static SmallDevicesStyle SharedInstance { get; } = new SmallDevicesStyle();
+
         public SmallDevicesStyle()
         {
             // Loads the XAML-declared styles; skipping it leaves this dictionary empty.
