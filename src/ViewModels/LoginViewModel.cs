@@ -1,11 +1,11 @@
 using System.Globalization;
 using System.Windows.Input;
-using CommerceApp.Common;
-using CommerceApp.Models;
-using CommerceApp.Services;
+using talreZa.Commerce.App.Common;
+using talreZa.Commerce.App.Models;
+using talreZa.Commerce.App.Services;
 using CommunityToolkit.Mvvm.Messaging;
 
-namespace CommerceApp.ViewModels
+namespace talreZa.Commerce.App.ViewModels
 {
     /// <summary>
     /// Collects name and phone, verifies the customer with the loyalty service, then routes to the

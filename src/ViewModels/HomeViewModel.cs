@@ -1,11 +1,11 @@
 using System.Web;
 using System.Windows.Input;
-using CommerceApp.Common;
-using CommerceApp.Models;
-using CommerceApp.Services;
+using talreZa.Commerce.App.Common;
+using talreZa.Commerce.App.Models;
+using talreZa.Commerce.App.Services;
 using CommunityToolkit.Mvvm.Messaging;
 
-namespace CommerceApp.ViewModels;
+namespace talreZa.Commerce.App.ViewModels;
 
 /// <summary>
 /// Landing screen state. Its commands only send navigation messages for sign-up, login and loyalty

@@ -1,12 +1,12 @@
 using System.Globalization;
 using System.Runtime;
 using System.Windows.Input;
-using CommerceApp.Common;
-using CommerceApp.Models;
-using CommerceApp.Services;
+using talreZa.Commerce.App.Common;
+using talreZa.Commerce.App.Models;
+using talreZa.Commerce.App.Services;
 using CommunityToolkit.Mvvm.Messaging;
 
-namespace CommerceApp.ViewModels;
+namespace talreZa.Commerce.App.ViewModels;
 
 /// <summary>
 /// Loyalty screen state: points balance, customer name, barcode sizing and the terms popup. Sizes
