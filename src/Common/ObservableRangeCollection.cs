@@ -1,0 +1,5 @@
+namespace talreZa.Commerce.App.Common;
+
+public class ObservableRangeCollection<T> : MvvmHelpers.ObservableRangeCollection<T>
+{
+}
