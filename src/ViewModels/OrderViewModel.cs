@@ -2181,7 +2181,7 @@ namespace talreZa.Commerce.App.ViewModels
                 ContentPage homePage = App.PageContents["MainPage"];
                 if (homePage != null)
                 {
-                    ((MainPageViewModel)homePage.BindingContext).IsLoading = true;
+                    ((BaseViewModel)homePage.BindingContext).IsLoading = true;
 
                     // Customer info is refreshed only for a logged-in user whose Customer tab has
                     // been created.
@@ -2199,7 +2199,7 @@ namespace talreZa.Commerce.App.ViewModels
                     // Going home pops the order page off the navigation stack.
                     await Application.Current.MainPage.Navigation.PopAsync();
 
-                    ((MainPageViewModel)homePage.BindingContext).IsLoading = false;
+                    ((BaseViewModel)homePage.BindingContext).IsLoading = false;
                 }
             }
         }

@@ -15,5 +15,9 @@ public partial class MainPage : ContentView
         {
             App.TabContents.Add("LoyaltyBenefit", loyaltybenefit);
         }
+        if (!App.TabContents.ContainsKey("Customer"))
+        {
+            App.TabContents.Add("Customer", loyalty);
+        }
     }
 }
