@@ -1,0 +1,57 @@
+// Stands in for the Firebase Android SDK (Firebase, Firebase.Messaging, Firebase.Installations):
+// app initialisation and the phone's messaging token, which changes when deleted.
+using System;
+
+namespace Firebase
+{
+    public class FirebaseApp : Java.Lang.Object
+    {
+        static FirebaseApp _instance;
+
+        public static FirebaseApp InitializeApp(Android.Content.Context context)
+        {
+            Console.WriteLine("[phone] Firebase initialised");
+            return _instance ??= new FirebaseApp();
+        }
+    }
+}
+
+namespace Firebase.Installations
+{
+    public class InstallationTokenResult : Java.Lang.Object
+    {
+    }
+}
+
+namespace Firebase.Messaging
+{
+    public class FirebaseMessaging : Java.Lang.Object
+    {
+        static readonly object _lock = new object();
+        string _token;
+
+        public static FirebaseMessaging Instance { get; } = new FirebaseMessaging();
+
+        public Android.Gms.Tasks.Task GetToken()
+        {
+            lock (_lock)
+                return new Android.Gms.Tasks.Task(new Token(_token ??= Guid.NewGuid().ToString("N")));
+        }
+
+        public Android.Gms.Tasks.Task DeleteToken()
+        {
+            lock (_lock)
+                _token = null;
+            return new Android.Gms.Tasks.Task(null);
+        }
+
+        sealed class Token : Java.Lang.Object
+        {
+            readonly string _value;
+
+            public Token(string value) => _value = value;
+
+            public override string ToString() => _value;
+        }
+    }
+}
