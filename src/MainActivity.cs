@@ -78,6 +78,7 @@ namespace talreZa.Commerce.App
             if (Settings.PreviousAppVersion != Config.AppVersion)
             {
                 WeakReferenceMessenger.Default.Send(new AppUpgradeMessage("UPGRADE"));
+                Settings.PreviousAppVersion = Config.AppVersion;
             }
             else
             {
@@ -206,7 +207,7 @@ namespace talreZa.Commerce.App
         {
             public void OnComplete(Android.Gms.Tasks.Task task)
             {
-                FirebaseMessaging.Instance.GetToken();
+                Settings.DeviceToken = FirebaseMessaging.Instance.GetToken().GetResult(Java.Lang.Class.FromType(typeof(InstallationTokenResult))).ToString();
             }
         }
     }
