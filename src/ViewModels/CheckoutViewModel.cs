@@ -1,6 +1,5 @@
 using Microsoft.Maui.Graphics;
 using talreZa.Commerce.App.Common;
-using talreZa.Commerce.App.Helpers;
 using talreZa.Commerce.App.Models;
 using System.Collections.ObjectModel;
 using Syncfusion.Maui.Buttons;

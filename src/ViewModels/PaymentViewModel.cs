@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 
 using Microsoft.Maui.Controls;
 
-using talreZa.Commerce.App.EventArgss;
 using talreZa.Commerce.App.ViewModels;
 
 namespace talreZa.Commerce.App.ViewModels

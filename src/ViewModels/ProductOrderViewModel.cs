@@ -11,7 +11,6 @@ using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.Shapes;
 
 using talreZa.Commerce.App.Common;
-using talreZa.Commerce.App.Common.Interface;
 using talreZa.Commerce.App.Models;
 using talreZa.Commerce.App.Services;
 using talreZa.Commerce.App.ViewModels;

@@ -1,5 +1,4 @@
 using CommunityToolkit.Maui.Core.Extensions;
-using talreZa.Commerce.App.Services.Interfaces;
 using talreZa.Commerce.App.ViewModels;
 
 namespace talreZa.Commerce.App.Views
