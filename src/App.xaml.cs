@@ -156,6 +156,11 @@ public partial class App : Application
             PageContents.Add("SettingPage", settingPage);
         }
 
+        if (!PageContents.ContainsKey("OrderPage"))
+        {
+            PageContents.Add("OrderPage", new OrderPage());
+        }
+
         // Resets tab selection and flags so the next start behaves as a fresh load.
         Settings.CurrentSelectedTabIndex = 0;
         Settings.RunCheckVersion = true;

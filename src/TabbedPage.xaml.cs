@@ -26,6 +26,7 @@ public partial class TabbedPage : ContentPage
     Grid mainGrid;
     SfTabView navTab;
     SfTabItem tabAboutUs;
+    SfTabItem orderTab;
     Grid settingIcon;
     SfPopup indicator;
     SfPopup UpdateMessage;
@@ -46,6 +47,12 @@ public partial class TabbedPage : ContentPage
     }
     protected override void OnAppearing()
     {
+        // With Xpress ordering the Order tab comes second; the setting may arrive after the page
+        // is built.
+        if (Settings.EnableXpressOrdering && !navTab.Items.Contains(orderTab))
+        {
+            navTab.Items.Insert(1, orderTab);
+        }
         // Restore the last tab before colouring, because SetContentTabview branches on
         // SelectedIndex.
         navTab.SelectedIndex = Settings.CurrentSelectedTabIndex;
@@ -139,10 +146,16 @@ public partial class TabbedPage : ContentPage
         {
             Settings.AboutUs = Settings.NewAboutUs;
         }
-        switch (navTab.SelectedIndex)
+        // With Xpress ordering Specials and About Us sit one place on, and the Order tab (index 1)
+        // is handled as case 3.
+        var index = navTab.SelectedIndex;
+        if (Settings.EnableXpressOrdering && index > 0)
+        {
+            index = index == 1 ? 3 : index - 1;
+        }
+        switch (index)
         {
             case 1:
-                if (!Settings.EnableXpressOrdering)
                 {
                     // The Specials icon may live in any merged dictionary. A missing key throws
                     // KeyNotFoundException, and the cast can give null, which throws on
@@ -157,9 +170,9 @@ public partial class TabbedPage : ContentPage
                         }
                         catch { }
                     }
-                    // This assumes tab 1 hosts a SpecialMainPage. If it doesn't, the 'as' casts
+                    // This assumes the selected tab hosts a SpecialMainPage. If it doesn't, the 'as' casts
                     // give null and LoadSpecials throws.
-                    var vm = ((navTab.Items[1].Content as SpecialMainPage).BindingContext as SpecialMainPageViewModel);
+                    var vm = ((navTab.Items[navTab.SelectedIndex].Content as SpecialMainPage).BindingContext as SpecialMainPageViewModel);
                     // Remove badge count for Specials tab
                     ((TabbedPageViewModel)BindingContext).SpecialBadgeText = string.Empty;
                     vm.LoadSpecials();
@@ -168,7 +181,6 @@ public partial class TabbedPage : ContentPage
                 SetSettingIconBackgroundColor(false);
                 break;
             case 2:
-                if (!Settings.EnableXpressOrdering)
                 {
                     // Reset tab appearance colors
                     foreach (var resource in Application.Current.Resources.MergedDictionaries)
@@ -181,7 +193,7 @@ public partial class TabbedPage : ContentPage
                         catch { }
                     }
                     // Load About Us Topic
-                    var vm = (navTab.Items[2].Content as AboutMainPage).BindingContext as AboutMainPageViewModel;
+                    var vm = (navTab.Items[navTab.SelectedIndex].Content as AboutMainPage).BindingContext as AboutMainPageViewModel;
                     vm.LoadAboutUs();
                     if (Settings.IsLoggedIn)
                     {
@@ -196,6 +208,9 @@ public partial class TabbedPage : ContentPage
                 }
                 break;
             case 3:
+                // The order page opens above this page; coming back shows the Home tab.
+                Settings.CurrentSelectedTabIndex = 0;
+                await Navigation.PushAsync(App.PageContents["OrderPage"]);
                 break;
             // When Home tab is clicked
             case 0:
@@ -223,7 +238,7 @@ public partial class TabbedPage : ContentPage
                 SetSettingIconBackgroundColor(false);
                 break;
         }
-        // Runs after every branch, including case 3, which does nothing else.
+        // Runs after every branch.
         await ((TabbedPageViewModel)BindingContext).LoadTopic();
     }
 
@@ -526,6 +541,14 @@ public partial class TabbedPage : ContentPage
             Content = new MainPage()
         };
         navTab.Items.Add(homeTab);
+
+        orderTab = new SfTabItem
+        {
+            Header = "Order",
+            AutomationId = "TabOrder",
+            ImageSource = StaticResource<ImageSource>("TabIconOrder"),
+            Style = StaticResource<Style>("TabItem")
+        };
 
         var specialTab = new SfTabItem
         {
