@@ -31,14 +31,18 @@ namespace AndroidX.Core.App
     {
         public static bool ShouldShowRequestPermissionRationale(Android.App.Activity activity, string permission) => false;
 
-        // The person allows each permission asked for; the answer reaches the activity later, on the main thread.
+        // The person allows each permission asked for, or denies it when PHONE_PERMISSION_ANSWER=deny;
+        // the answer reaches the activity later, on the main thread.
         public static void RequestPermissions(Android.App.Activity activity, string[] permissions, int requestCode)
         {
+            var allow = System.Environment.GetEnvironmentVariable("PHONE_PERMISSION_ANSWER") != "deny";
             var results = new Permission[permissions.Length];
-            foreach (var permission in permissions)
+            for (int i = 0; i < permissions.Length; i++)
             {
-                System.Console.WriteLine($"[phone] permission asked and allowed: {permission}");
-                AndroidX.Core.Content.ContextCompat.Granted.Add(permission);
+                System.Console.WriteLine($"[phone] permission asked and {(allow ? "allowed" : "denied")}: {permissions[i]}");
+                results[i] = allow ? Permission.Granted : Permission.Denied;
+                if (allow)
+                    AndroidX.Core.Content.ContextCompat.Granted.Add(permissions[i]);
             }
             Android.OS.Looper.MainLooper.Post(() => activity.OnRequestPermissionsResult(requestCode, permissions, results));
         }

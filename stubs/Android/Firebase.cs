@@ -1,6 +1,7 @@
 // Stands in for the Firebase Android SDK (Firebase, Firebase.Messaging, Firebase.Installations):
 // app initialisation and the phone's messaging token, which changes when deleted.
 using System;
+using System.IO;
 
 namespace Firebase
 {
@@ -28,20 +29,27 @@ namespace Firebase.Messaging
     public class FirebaseMessaging : Java.Lang.Object
     {
         static readonly object _lock = new object();
-        string _token;
+
+        // The token is kept in the phone's data folder: it stays the same from start to start until deleted.
+        static string TokenFile => Path.Combine(Microsoft.Maui.Phone.DataFolder, "messaging-token");
 
         public static FirebaseMessaging Instance { get; } = new FirebaseMessaging();
 
         public Android.Gms.Tasks.Task GetToken()
         {
             lock (_lock)
-                return new Android.Gms.Tasks.Task(new Token(_token ??= Guid.NewGuid().ToString("N")));
+            {
+                if (!File.Exists(TokenFile))
+                    File.WriteAllText(TokenFile, Guid.NewGuid().ToString("N"));
+                return new Android.Gms.Tasks.Task(new Token(File.ReadAllText(TokenFile)));
+            }
         }
 
         public Android.Gms.Tasks.Task DeleteToken()
         {
             lock (_lock)
-                _token = null;
+                File.Delete(TokenFile);
+            Console.WriteLine("[phone] messaging token deleted");
             return new Android.Gms.Tasks.Task(null);
         }
 
