@@ -235,8 +235,9 @@ public partial class App : Application
             long.TryParse(Settings.LastModifiedSpecial, out currentModifiedDate);
             // The badge shows on every start of a first installation even if the stored special is
             // current; storage of the body below depends only on the date comparison or an empty
-            // stored special.
-            Config.NewSpecial = Settings.FirstInstallation || currentModifiedDate < newModifiedDate;
+            // stored special. A special the tabbed page's own fetch already found new (and whose date
+            // it already stored) stays new.
+            Config.NewSpecial = Config.NewSpecial || Settings.FirstInstallation || currentModifiedDate < newModifiedDate;
             // An empty stored special forces a refresh even when the dates compare equal, so a
             // first run always fills Settings.Special.
             if (string.IsNullOrEmpty(Settings.Special) || currentModifiedDate < newModifiedDate)

@@ -327,6 +327,7 @@ public class SettingsService : BaseService, ISettingsService
         else
         {
             Settings.UserId = "";
+            Settings.IsLoggedIn = false;
         }
         return true;
     }

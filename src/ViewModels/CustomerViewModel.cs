@@ -313,12 +313,34 @@ public class CustomerViewModel : BaseViewModel
             WeakReferenceMessenger.Default.Send(new PageNavigationMessage(PageState.TransactionHistory));
         });
 
-        AddUser = new Command(() =>
+        // Stored users stay on the phone, none of them current, while another customer signs up or
+        // logs in from Home; the PIN step then stores that customer as the current user.
+        AddUser = new Command(async () =>
         {
+            foreach (var user in await _storageService.GetUniqueUsersAsync())
+            {
+                user.IsLogin = false;
+                await _storageService.SaveUniqueUserAsync(user);
+            }
+            Settings.IsLoggedIn = false;
+            WeakReferenceMessenger.Default.Send(new PageNavigationMessage(PageState.Home));
         });
 
-        ChangeUser = new Command(() =>
+        // The stored user after the current one (round the list) becomes the current user, as a
+        // logout makes another stored user current, and the card reloads for them.
+        ChangeUser = new Command(async () =>
         {
+            var users = await _storageService.GetUniqueUsersAsync();
+            var next = users[(users.FindIndex(u => u.CustomerId == Settings.UserId) + 1) % users.Count];
+            foreach (var user in users)
+            {
+                user.IsLogin = user == next;
+                await _storageService.SaveUniqueUserAsync(user);
+            }
+            Settings.UserId = next.CustomerId;
+            Settings.UserEmail = next.Email;
+            Settings.UserPhone = next.Phone;
+            WeakReferenceMessenger.Default.Send(new PageNavigationMessage(PageState.Loyalty));
         });
 
         ShopOnline = new Command(async () =>

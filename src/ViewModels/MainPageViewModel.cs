@@ -274,6 +274,9 @@ namespace talreZa.Commerce.App.ViewModels
                         CustomerViewModel.Active = Settings.IsLoggedIn;
                         this.TransactionHistoryViewModel.Active = false;
 
+                        // Home's Loyalty Benefits button follows the setting as the card does; on a
+                        // first start the setting arrives after the view models are built.
+                        HomeViewModel.IsLoyalty = Settings.EnableLoyalty;
                         CustomerViewModel.IsLoyalty = Settings.EnableLoyalty;
                         if (Settings.IsLoggedIn)
                         {

@@ -26,6 +26,15 @@ public static class StoreServer
     /// <summary>Test only: the texts the SMS gateway stand-in sent to a phone number, oldest first.</summary>
     public static List<string> SmsTo(WebApplication app, string phone) => app.Services.GetRequiredService<Store>().SmsTo(phone);
 
+    /// <summary>Test only: the store's staff change a store setting (GetSettings) or an initialize value. No HTTP endpoint does this.</summary>
+    public static void SetSetting(WebApplication app, string key, object value)
+    {
+        var store = app.Services.GetRequiredService<Store>();
+        lock (store)
+            if (store.Seed.Initialize.ContainsKey(key)) store.Seed.Initialize[key] = value.ToString();
+            else store.Seed.Settings[key] = JsonSerializer.SerializeToNode(value);
+    }
+
     static void Map(WebApplication app)
     {
         const string L = "/Plugins/Loyalty/", X = "/Plugins/Xpress/";
@@ -192,12 +201,13 @@ class Store(string seedPath)
         return Ok(c.DeleteToken);
     }
 
+    // The app reads this answer's Data as a bool, so a refusal carries false rather than null.
     public object Delete(DeleteRequest b)
     {
         var c = Find(b.UserId.ToString(Inv));
-        if (c == null) return Fail(StatusCode.Error, "Customer not found.");
-        if (c.DeleteToken == null || b.DeleteAccountToken != c.DeleteToken) return Fail(StatusCode.Error, "The delete request has expired. Please try again.");
-        if (b.PinNo?.Trim() != c.Pin) return Fail(StatusCode.Error, "The code is incorrect.");
+        if (c == null) return Envelope(false, StatusCode.Error, "Customer not found.");
+        if (c.DeleteToken == null || b.DeleteAccountToken != c.DeleteToken) return Envelope(false, StatusCode.Error, "The delete request has expired. Please try again.");
+        if (b.PinNo?.Trim() != c.Pin) return Envelope(false, StatusCode.Error, "The code is incorrect.");
         _customers.Remove(c.Id);
         return Ok(true, "Your account has been deleted.");
     }
