@@ -351,7 +351,8 @@ public class LoyaltyTests(Phone phone)
 
     private static Task TapTab(int index, Func<bool> shown) => Go(new Command(() => Tabs.SendTabItemTapped(index)), shown);
 
-    private static bool LoggedOutHome() => Main.HomeViewModel.Active && !Main.CustomerViewModel.Active && !Settings.IsLoggedIn && !TabsVm.UserAuthenticated && Tabs.SelectedIndex == 0;
+    private static bool LoggedOutHome() => Main.HomeViewModel.Active && !Main.CustomerViewModel.Active && !Settings.IsLoggedIn
+        && !TabsVm.UserAuthenticated && Tabs.SelectedIndex == 0 && !About.SettingsViewModel.Active;
 
     private async Task StartSignUp(string number, string first = "Jane")
     {
