@@ -337,10 +337,10 @@ public partial class App : Application
                         var hasForbiddenOrder = (await _shoppingCartService.GetIncompleteOrders(userId)).Any(x => x.StatusCode == StatusCode.Forbidden);
                         if (hasForbiddenOrder)
                         {
-                            // Clearing the user id is how the logout takes effect; the alert only
-                            // informs.
-                            Settings.UserId = string.Empty;
+                            // The user is logged out, told, and shown the logged-out Home tab.
+                            await _settingService.HandleForceLogout();
                             await Current.MainPage.DisplayAlert("Login Required", "Your session has expired. Please re-login.", "OK");
+                            ((TabbedPage)page).SetContentTabview();
                         }
                     }
                 }

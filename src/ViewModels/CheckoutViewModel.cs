@@ -618,7 +618,7 @@ namespace talreZa.Commerce.App.ViewModels
 				//If PickupDate is greater than either one then consider this to avoid PickupTime error on windows as we have only have start from Start time
 				//hours first, before minutes, we need to decide on PickupDate vs startingHour/Minute comparison first, so we can determine
 				//if passing time selections when selecting allowable start minute/hour
-				if ((!string.IsNullOrEmpty(Settings.StartTradingTime) && startingHour < startHour) || !isToday)
+				if ((!string.IsNullOrEmpty(Settings.StartTradingTime) && ServerCurrentTime.TimeOfDay < ParseTime(Settings.StartTradingTime)) || !isToday)
 				{
 					startingHour = startHour;
 					startingMinute = startMinute;

@@ -287,13 +287,17 @@ namespace talreZa.Commerce.App.ViewModels
             MessagingCenter.Subscribe<ShoppingCartViewModel, decimal>(this, "UpdateItemTotalAfterRemoveItem", async (sender, arg) =>
             {
                 LowerHeaderText = "$" + arg.ToString("###,##0.00");
-                await LoadShoppingCartViewState();
+                // A line taken out to be changed (ReloadCart false) opens in the product view instead.
+                if (this.ShoppingCartViewModel.ReloadCart)
+                    await LoadShoppingCartViewState();
             });
             #endregion
 
             #region Payment Messaging
             MessagingCenter.Subscribe<PaymentViewModel, Guid>(this, "PaymentCompleted", (sender, arg) =>
             {
+                // Nothing to do here: the web view loads the completion page from PaymentUrl through
+                // its binding, and that page's outcome arrives as "PaymentConfirmed" or "PaymentFailed".
             });
 
             MessagingCenter.Subscribe<PaymentViewModel, Guid>(this, "PaymentConfirmed", async (sender, arg) =>
@@ -817,6 +821,11 @@ namespace talreZa.Commerce.App.ViewModels
         #region Public
         public async Task InitializeCatalogModel()
         {
+            // The page is built once: whoever is logged in now, with their cart and pending order,
+            // is read again each time it opens.
+            int.TryParse(Models.Settings.UserId, out _customerId);
+            this.ShoppingCartViewModel.CartItems.Clear();
+            await ReloadCartIcon();
             await Device.InvokeOnMainThreadAsync(LoadCatalogViewState);
         }
 
@@ -1828,7 +1837,7 @@ namespace talreZa.Commerce.App.ViewModels
             int customerId = 0;
             int.TryParse(talreZa.Commerce.App.Models.Settings.UserId, out customerId);
 
-            if (customerId == 0)
+            if (customerId == 0 && orderPage != null)
             {
                 ((OrderViewModel)orderPage.BindingContext).HasShoppingCart = false;
                 ((OrderViewModel)orderPage.BindingContext).Cart = null;
@@ -1845,6 +1854,7 @@ namespace talreZa.Commerce.App.ViewModels
                     "Your session has expired. Please re-login.", "OK");
                 await _settingService.HandleForceLogout();
                 await NavigateToHome(true);
+                IsBusy = false;
                 return;
             }
             else if (cart != null && cart.ShoppingCartItems != null && cart.ShoppingCartItems.Count > 0)
@@ -1894,7 +1904,7 @@ namespace talreZa.Commerce.App.ViewModels
                         }
                     }
                 }
-                else
+                else if (orderPage != null)
                 {
                     ((OrderViewModel)orderPage.BindingContext).HasShoppingCart = false;
                     ((OrderViewModel)orderPage.BindingContext).Cart = null;
@@ -2071,6 +2081,8 @@ namespace talreZa.Commerce.App.ViewModels
             {
                 try
                 {
+                    // The store's pickup settings arrive after this page is built.
+                    await this.CheckoutViewModel.LoadPickupDefaults();
                     await this.CheckoutViewModel.SetPickup();
                     await this.CheckoutViewModel.SetPickupTime();
 

@@ -56,8 +56,16 @@ namespace talreZa.Commerce.App.Views
             }
         }
 
+        /// <summary>
+        /// The hour and minute chosen in the picker's two columns become the pickup time ordered,
+        /// shown as SetPickupTime shows it.
+        /// </summary>
         private void pickupTime_SelectionChanged(object sender, PickerSelectionChangedEventArgs e)
         {
+            var model = (CheckoutViewModel)BindingContext;
+            string hour = model.InitialAvailableHours[pickupTime.Columns[0].SelectedIndex];
+            model.ShippingOption.PickupTime = hour + ":" + model.InitialAvailableMinute[pickupTime.Columns[1].SelectedIndex];
+            model.SelectedTimeString = model.ShippingOption.PickupTime + (int.Parse(hour) < 12 ? " AM" : " PM");
         }
     }
 }

@@ -260,6 +260,8 @@ public partial class ProductView : ContentView
 
     private void quantity_ValueChanged(object sender, NumericEntryValueChangedEventArgs e)
     {
+        // The entry's value goes on to the item through the handler above.
+        quantity_ValueChanged(sender, new Syncfusion.Maui.Inputs.ValueChangedEventArgs { Value = quantity.Value });
     }
 
     /// <summary>

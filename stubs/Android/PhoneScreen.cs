@@ -168,6 +168,13 @@ namespace Microsoft.Maui
                             continue;
                         }
                         view.Navigated(WebNavigationEvent.NewPage, url, response?.IsSuccessStatusCode == true ? WebNavigationResult.Success : WebNavigationResult.Failure);
+                        // A page that refreshes itself to another URL goes on there, as a browser does.
+                        var refresh = System.Text.RegularExpressions.Regex.Match(response == null ? "" : await response.Content.ReadAsStringAsync(), "http-equiv=\"refresh\" content=\"\\d+;\\s*url=([^\"]+)\"", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+                        if (refresh.Success)
+                        {
+                            url = new Uri(new Uri(url), System.Net.WebUtility.HtmlDecode(refresh.Groups[1].Value)).ToString();
+                            continue;
+                        }
                     }
                     return;
                 }

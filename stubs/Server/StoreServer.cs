@@ -56,7 +56,7 @@ public static class StoreServer
         app.MapGet(X + "GetTransaction", (Store s, string customerId) => s.Do(() => s.Transactions(customerId)));
         app.MapPost(X + "SendReceipt", (Store s, ReceiptRequest b) => s.Do(() => s.SendReceipt(b)));
         app.MapGet("/Plugins/eWayRapid/Payment", (Store s, HttpRequest r, string id) => s.PaymentPage(Self(r), id));
-        app.MapGet("/PaymentComplete", (Store s, HttpRequest r, string id) => s.PaymentPage(Self(r), id));
+        app.MapGet("/PaymentComplete", (Store s, HttpRequest r, string id) => s.PaymentPage(Self(r), id, completing: true));
         app.MapGet("/receipts/{id}.png", (Store s, int id) => s.Receipt(id));
     }
 }
@@ -242,7 +242,8 @@ class Store(string seedPath)
     static decimal Total(List<CartLine> lines) => lines.Sum(l => l.Quantity * (l.Price + l.Condiments.Sum(c => c.Price)));
     static object Cart(Customer c) => new { ShoppingCartItems = c.Cart, Total = Money(Total(c.Cart)) };
 
-    public object GetCart(string customerId) => Session(customerId) is { } c ? Ok(One(Cart(c))) : Expired();
+    // A guest (customer 0) has an empty cart and no orders rather than an expired session.
+    public object GetCart(string customerId) => customerId == "0" ? Ok(One(Cart(new Customer()))) : Session(customerId) is { } c ? Ok(One(Cart(c))) : Expired();
 
     public object AddToCart(CartRequest b)
     {
@@ -318,7 +319,7 @@ class Store(string seedPath)
         return Ok(One(true));
     }
 
-    public object Incomplete(string customerId) => Session(customerId) is { } c
+    public object Incomplete(string customerId) => customerId == "0" ? Ok(new List<object>()) : Session(customerId) is { } c
         ? Ok(_orders.Where(o => o.CustomerId == c.Id && o.Status == "Pending").OrderByDescending(o => o.OrderId).Select(View).ToList())
         : Expired();
 
@@ -354,13 +355,19 @@ class Store(string seedPath)
     #endregion
 
     #region Payment and receipts
-    /// <summary>The billing service stand-in takes no payment: its page sends the web view on to a URL the app reads as unpaid.</summary>
-    public IResult PaymentPage(string self, string id)
+    /// <summary>
+    /// The billing service stand-in takes no payment: its page sends the web view on to a URL the app reads as unpaid.
+    /// An order a test marked paid goes back to the app's return address with an access code, and the completion page
+    /// the app then opens reports it paid.
+    /// </summary>
+    public IResult PaymentPage(string self, string id, bool completing = false)
     {
         lock (this)
         {
-            var pending = Guid.TryParse(id, out var g) && _orders.Any(o => o.OrderGuid == g && o.Status == "Pending");
-            var next = pending ? $"{self}/Plugins/eWayRapid/CancelPayment" : $"{self}/Plugins/eWayRapid/Result?message={Uri.EscapeDataString("This order cannot be paid.")}";
+            var status = Guid.TryParse(id, out var g) ? _orders.Find(o => o.OrderGuid == g)?.Status : null;
+            var next = status == "Pending" ? $"{self}/Plugins/eWayRapid/CancelPayment"
+                : status == "Paid" ? (completing ? $"{self}/PaymentCompleteMobile?id={g}" : $"http://localhost/PaymentComplete?isMobileApp=True&AccessCode={g:N}")
+                : $"{self}/Plugins/eWayRapid/Result?message={Uri.EscapeDataString("This order cannot be paid.")}";
             return Results.Content($"<!DOCTYPE html><html><head><meta http-equiv=\"refresh\" content=\"0;url={next}\"></head>" +
                 $"<body><p>Payment was not taken.</p><a href=\"{next}\">Continue</a></body></html>", "text/html");
         }
