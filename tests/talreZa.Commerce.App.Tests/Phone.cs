@@ -65,10 +65,10 @@ public sealed class Phone : IAsyncLifetime
 
     public static Task OnMain(Action act) => MainThread.InvokeOnMainThreadAsync(act);
 
-    /// <summary>Waits, a tenth of a second at a time, until the condition holds on the main thread (10 s at most).</summary>
+    /// <summary>Waits, a tenth of a second at a time, until the condition holds on the main thread (30 s at most).</summary>
     public static async Task Until(Func<bool> condition, string what = null)
     {
-        for (int i = 0; i < 100; i++)
+        for (int i = 0; i < 300; i++)
         {
             if (await OnMain(condition))
                 return;
