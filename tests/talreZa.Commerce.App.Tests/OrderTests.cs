@@ -120,7 +120,9 @@ public class OrderTests(Phone phone)
         Assert.True(Order.ProductOrderViewModel.Active && !Order.ShoppingCartViewModel.Active);
         await Press("PrevButton");
         await Press("ConfirmRemoveCartItem");
-        await Phone.Until(() => Order.CatalogViewModel.Active && Order.CatalogBadgeText == "1", "catalog");
+        await Phone.Until(() => Order.OrderViewState == OrderViewState.CatalogView && !Order.IsBusy, "catalog");
+        await Task.Delay(300);
+        Assert.Equal("1", Order.CatalogBadgeText);
 
         // Remove: the delete button on the last line empties the cart.
         await Phone.OnMain(() => Order.LoadOrderCommand.Execute(null));
@@ -169,8 +171,8 @@ public class OrderTests(Phone phone)
         await AddToCart("Eggs on Toast", "Bacon");
         await Checkout();
         await Press("NextButton");
-        await Phone.Until(() => Order.OrderViewState == OrderViewState.CheckoutViewOnCancelPayment, "unpaid");
-        Assert.Equal("Cancel Payment", $"{Order.PrevCommandText} {Order.NextCommandText}");
+        await Phone.Until(() => Order.OrderViewState == OrderViewState.CheckoutViewOnCancelPayment && Order.PrevCommandText == "Cancel", "unpaid");
+        Assert.True(Order.CheckoutViewModel.Active && Order.NextCommandText == "Payment");
 
         await PayNextOrder(() => Press("NextButton"));
         Assert.Equal("Payment Completed: <p>Thank you, your payment has been received.</p>", $"{Order.TitleWarning}: {Order.ContentWarning}");
@@ -206,7 +208,7 @@ public class OrderTests(Phone phone)
         Assert.True(Order.CheckoutViewModel.Active);
         await Press("PrevButton");
         await Press("ConfirmationYes");
-        await Phone.Until(() => Order.TitleWarning == "Success to Cancel Order" && Order.CatalogViewModel.Active, "cancelled");
+        await Phone.Until(() => Order.TitleWarning == "Success to Cancel Order" && Order.CatalogViewModel.Active && !Order.IsBusy, "cancelled");
         Assert.Empty((await Api("GetIncompleteOrder"))["Data"].AsArray());
         Assert.False(Order.DisplayBadgeCatalog);
         await Press("WarningOk");
