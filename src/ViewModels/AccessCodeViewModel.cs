@@ -192,12 +192,13 @@ public class AccessCodeViewModel : BaseViewModel
                             {
                                 List<Order> orders = await _shoppingCartService.GetIncompleteOrders(customerId);
 
-                                // Any forbidden order counts as an expired session, so the stored
-                                // user id is cleared and the user must log in again.
+                                // Any forbidden order counts as an expired session, so the user is
+                                // logged out, shown the logged-out Home and must log in again.
                                 if (orders.Any(x => x.StatusCode == StatusCode.Forbidden))
                                 {
-                                    Settings.UserId = string.Empty;
+                                    await ServiceHelper.GetService<ISettingsService>().HandleForceLogout();
                                     await Application.Current.MainPage.DisplayAlert("Login Required", "Your session has expired. Please re-login.", "OK");
+                                    WeakReferenceMessenger.Default.Send(new Common.PageNavigationMessage(PageState.Home));
                                     SetBusyIndicator(false);
 
                                     return;

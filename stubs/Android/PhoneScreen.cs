@@ -70,7 +70,7 @@ namespace Microsoft.Maui
         // The alert dialog: printed, then answered by the person holding the phone.
         public static Task<bool> DisplayAlert(Page page, AlertArguments alert)
         {
-            var accept = alert.Accept != null && MauiAppCompatActivity.AnswerAlert(alert);
+            var accept = MauiAppCompatActivity.AnswerAlert(alert) && alert.Accept != null;
             Console.WriteLine($"[alert] {alert.Title}: {alert.Message} [{alert.Accept}{(alert.Accept == null ? "" : "/")}{alert.Cancel}] -> {(accept ? alert.Accept : alert.Cancel)}");
             return Task.FromResult(accept);
         }

@@ -1,12 +1,14 @@
 using System.ComponentModel;
 using System.Net.Http.Json;
 using System.Text.Json.Nodes;
+using CommunityToolkit.Mvvm.Messaging;
 using Server;
 using Syncfusion.Maui.Buttons;
 using Syncfusion.Maui.Calendar;
 using Syncfusion.Maui.ListView;
 using Syncfusion.Maui.Picker;
 using Syncfusion.Maui.TabView;
+using talreZa.Commerce.App.Common;
 using talreZa.Commerce.App.Models;
 using talreZa.Commerce.App.ViewModels;
 using talreZa.Commerce.App.Views;
@@ -216,7 +218,7 @@ public class OrderTests(Phone phone)
     }
 
     [Fact]
-    public async Task AnExpiredSessionLogsTheUserOutFromTheOrderPageAndOnResume()
+    public async Task AnExpiredSessionLogsTheUserOutFromTheOrderPageOnResumeAndAfterThePin()
     {
         // From the order page: the cart answers Forbidden at checkout.
         var mobile = await LogIn();
@@ -229,6 +231,22 @@ public class OrderTests(Phone phone)
         await LogIn(mobile);
         await Api("../Loyalty/ForceLogout");
         await ExpectForcedLogout(() => Phone.OnMain(() => { ((IWindow)Application.Current.Windows[0]).Stopped(); ((IWindow)Application.Current.Windows[0]).Resumed(); }));
+
+        // After the PIN: the session ends as soon as the PIN is accepted, before the app checks the cart.
+        var spy = new object();
+        WeakReferenceMessenger.Default.Register<PageNavigationMessage>(spy, (r, m) =>
+        {
+            if (m.Value == PageState.Loyalty)
+                new HttpClient().GetAsync($"{phone.Server.Urls.First()}/Plugins/Loyalty/ForceLogout?customerId={Settings.UserId}").Wait();
+        });
+        try
+        {
+            await ExpectForcedLogout(() => LogIn(mobile, waitLoggedIn: false));
+        }
+        finally
+        {
+            WeakReferenceMessenger.Default.Unregister<PageNavigationMessage>(spy);
+        }
         await LogOut();
     }
 
@@ -292,7 +310,7 @@ public class OrderTests(Phone phone)
     }
 
     #region The user's steps
-    private async Task<string> LogIn(string mobile = null)
+    private async Task<string> LogIn(string mobile = null, bool waitLoggedIn = true)
     {
         if (mobile == null)
         {
@@ -312,7 +330,8 @@ public class OrderTests(Phone phone)
             Main.AccessCodeViewModel.PINNumber = StoreServer.SmsTo(phone.Server, mobile).Last().Split(' ').Last();
             Main.AccessCodeViewModel.Submit.Execute(null);
         });
-        await Phone.Until(() => Settings.IsLoggedIn && Main.CustomerViewModel.Active && !Main.CustomerViewModel.IsLoading, "logged in");
+        if (waitLoggedIn)
+            await Phone.Until(() => Settings.IsLoggedIn && Main.CustomerViewModel.Active && !Main.CustomerViewModel.IsLoading, "logged in");
         return mobile;
     }
 

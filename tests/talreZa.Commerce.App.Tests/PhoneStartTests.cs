@@ -23,7 +23,9 @@ public class PhoneStyleTests
 /// <summary>
 /// The program started as the phone starts it: the built launcher (MainApplication, then MainActivity.OnCreate)
 /// as a child process with its own data folder, against a StoreServer on a free port; read through what it prints.
+/// They run one after another with the in-process phone's tests, so that no start waits for a busy machine.
 /// </summary>
+[Collection("Phone")]
 public class PhoneStartTests : IAsyncLifetime
 {
     private const string TabbedPageShown = "[screen] pushed: TabbedPage", TokenDeleted = "[phone] messaging token deleted";
