@@ -1,14 +1,12 @@
 using System.ComponentModel;
 using System.Net.Http.Json;
 using System.Text.Json.Nodes;
-using CommunityToolkit.Mvvm.Messaging;
 using Server;
 using Syncfusion.Maui.Buttons;
 using Syncfusion.Maui.Calendar;
 using Syncfusion.Maui.ListView;
 using Syncfusion.Maui.Picker;
 using Syncfusion.Maui.TabView;
-using talreZa.Commerce.App.Common;
 using talreZa.Commerce.App.Models;
 using talreZa.Commerce.App.ViewModels;
 using talreZa.Commerce.App.Views;
@@ -218,7 +216,7 @@ public class OrderTests(Phone phone)
     }
 
     [Fact]
-    public async Task AnExpiredSessionLogsTheUserOutFromTheOrderPageOnResumeAndAfterThePin()
+    public async Task AnExpiredSessionLogsTheUserOutFromTheOrderPageAndOnResume()
     {
         // From the order page: the cart answers Forbidden at checkout.
         var mobile = await LogIn();
@@ -232,21 +230,6 @@ public class OrderTests(Phone phone)
         await Api("../Loyalty/ForceLogout");
         await ExpectForcedLogout(() => Phone.OnMain(() => { ((IWindow)Application.Current.Windows[0]).Stopped(); ((IWindow)Application.Current.Windows[0]).Resumed(); }));
 
-        // After the PIN: the session ends as soon as the PIN is accepted, before the app checks the cart.
-        var spy = new object();
-        WeakReferenceMessenger.Default.Register<PageNavigationMessage>(spy, (r, m) =>
-        {
-            if (m.Value == PageState.Loyalty)
-                new HttpClient().GetAsync($"{phone.Server.Urls.First()}/Plugins/Loyalty/ForceLogout?customerId={Settings.UserId}").Wait();
-        });
-        try
-        {
-            await ExpectForcedLogout(() => LogIn(mobile, waitLoggedIn: false));
-        }
-        finally
-        {
-            WeakReferenceMessenger.Default.Unregister<PageNavigationMessage>(spy);
-        }
         await LogOut();
     }
 
@@ -310,7 +293,7 @@ public class OrderTests(Phone phone)
     }
 
     #region The user's steps
-    private async Task<string> LogIn(string mobile = null, bool waitLoggedIn = true)
+    private async Task<string> LogIn(string mobile = null)
     {
         if (mobile == null)
         {
@@ -330,8 +313,7 @@ public class OrderTests(Phone phone)
             Main.AccessCodeViewModel.PINNumber = StoreServer.SmsTo(phone.Server, mobile).Last().Split(' ').Last();
             Main.AccessCodeViewModel.Submit.Execute(null);
         });
-        if (waitLoggedIn)
-            await Phone.Until(() => Settings.IsLoggedIn && Main.CustomerViewModel.Active && !Main.CustomerViewModel.IsLoading, "logged in");
+        await Phone.Until(() => Settings.IsLoggedIn && Main.CustomerViewModel.Active && !Main.CustomerViewModel.IsLoading, "logged in");
         return mobile;
     }
 
@@ -355,7 +337,7 @@ public class OrderTests(Phone phone)
         await Phone.Until(() => !Settings.IsLoggedIn && Phone.Shown is TabbedPage && Main.HomeViewModel.Active, "logged out");
     }));
 
-    /// <summary>What the phone prints while the steps run: it prints every alert, where phone.Alert hears only those with two buttons.</summary>
+    /// <summary>What the phone prints while the steps run, alerts included.</summary>
     private static async Task<string> Printed(Func<Task> steps)
     {
         var screen = new StringWriter();

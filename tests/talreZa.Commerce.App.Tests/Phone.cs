@@ -1,7 +1,6 @@
 using Android.OS;
 using Android.Runtime;
 using Microsoft.AspNetCore.Builder;
-using Microsoft.Maui.Controls.Internals;
 using Server;
 using Xunit;
 
@@ -15,20 +14,12 @@ namespace talreZa.Commerce.App.Tests;
 public sealed class Phone : IAsyncLifetime
 {
     public WebApplication Server { get; private set; }
-    public List<string> Alerts { get; } = new();
-    public Func<AlertArguments, bool> Answer { get; set; } = _ => true;
 
     public async Task InitializeAsync()
     {
         Environment.SetEnvironmentVariable("PHONE_DATA_DIR", Path.Combine(Path.GetTempPath(), "phone-" + Guid.NewGuid()));
         Server = StoreServer.Build(["--urls", "http://127.0.0.1:0"]);
         await Server.StartAsync();
-        Microsoft.Maui.MauiAppCompatActivity.AnswerAlert = alert =>
-        {
-            lock (Alerts)
-                Alerts.Add(alert.Title + ": " + alert.Message);
-            return Answer(alert);
-        };
 
         var started = new TaskCompletionSource();
         var main = new Thread(() =>
@@ -75,15 +66,6 @@ public sealed class Phone : IAsyncLifetime
             await Task.Delay(100);
         }
         Assert.Fail("Timed out waiting for " + (what ?? "the app"));
-    }
-
-    public async Task<string> Alert(string startsWith)
-    {
-        string found = null;
-        await Until(() => { lock (Alerts) found = Alerts.LastOrDefault(a => a.StartsWith(startsWith)); return found != null; }, "alert " + startsWith);
-        lock (Alerts)
-            Alerts.Clear();
-        return found;
     }
 }
 

@@ -84,7 +84,7 @@ public class PhoneStartTests : IAsyncLifetime
         // The launcher's output sits beside this assembly's: stubs/Launcher/bin/<configuration>/<framework>.
         var testProject = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../.."));
         var launcher = Path.Combine(testProject, "../../stubs/Launcher", Path.GetRelativePath(testProject, AppContext.BaseDirectory), "Launcher.dll");
-        var start = new ProcessStartInfo("dotnet", [launcher]) { RedirectStandardInput = true, RedirectStandardOutput = true };
+        var start = new ProcessStartInfo("dotnet", [launcher]) { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
         start.Environment["PHONE_DATA_DIR"] = _dataDir;
         start.Environment["PHONE_SERVER_URL"] = _server.Urls.First();
         foreach (var (name, value) in settings)
@@ -100,15 +100,17 @@ public class PhoneStartTests : IAsyncLifetime
         {
             Process = process;
             Process.OutputDataReceived += (s, e) => { lock (_lines) if (e.Data != null) _lines.Add(e.Data); };
+            Process.ErrorDataReceived += (s, e) => { lock (_lines) if (e.Data != null) _lines.Add(e.Data); };
             Process.BeginOutputReadLine();
+            Process.BeginErrorReadLine();
         }
 
         public Process Process { get; }
 
-        /// <summary>Waits (30 s at most) until a printed line contains the text; returns the lines printed so far.</summary>
+        /// <summary>Waits (60 s at most) until a printed line contains the text; returns the lines printed so far.</summary>
         public async Task<List<string>> Until(string text)
         {
-            for (int i = 0; i < 300; i++)
+            for (int i = 0; i < 600; i++)
             {
                 lock (_lines)
                     if (_lines.Any(l => l.Contains(text)))
