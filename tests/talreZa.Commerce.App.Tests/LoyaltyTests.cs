@@ -425,7 +425,8 @@ public class LoyaltyTests(Phone phone)
         await ServiceHelper.GetService<ISettingsService>().InitializeSettings();
         await Phone.OnMain(() => Tabs.SendTabItemTapped(1));
         await Phone.Until(() => Phone.Shown is OrderPage);
-        await Phone.OnMain(() => Application.Current.MainPage.SendBackButtonPressed());
+        // Back only while the order page shows: on the Home tab it would ask to close the app.
+        await Phone.OnMain(() => { if (Phone.Shown is OrderPage) Application.Current.MainPage.SendBackButtonPressed(); });
         await Phone.Until(() => Phone.Shown is TabbedPage);
     }
 

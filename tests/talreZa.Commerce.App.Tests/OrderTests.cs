@@ -192,7 +192,7 @@ public class OrderTests(Phone phone)
         await Checkout();
         await Press("NextButton");
         await Phone.Until(() => Order.OrderViewState == OrderViewState.CheckoutViewOnCancelPayment, "unpaid");
-        await Phone.OnMain(() => ((NavigationPage)Application.Current.MainPage).SendBackButtonPressed());
+        await Back();
         await Phone.Until(() => Phone.Shown is TabbedPage);
 
         await OpenOrderTab();
@@ -317,10 +317,12 @@ public class OrderTests(Phone phone)
         return mobile;
     }
 
+    /// <summary>Back, only while the order page shows: on the Home tab it would ask to close the app.</summary>
+    private static Task Back() => Phone.OnMain(() => { if (Phone.Shown is OrderPage) Application.Current.MainPage.SendBackButtonPressed(); });
+
     private static async Task LogOut()
     {
-        if (await Phone.OnMain(() => Phone.Shown is OrderPage))
-            await Phone.OnMain(() => ((NavigationPage)Application.Current.MainPage).SendBackButtonPressed());
+        await Back();
         await Phone.Until(() => Phone.Shown is TabbedPage);
         if (Settings.IsLoggedIn)
             await Phone.OnMain(() => ((SettingsViewModel)Phone.Tabs.GetVisualTreeDescendants().OfType<SettingsView>().First().BindingContext).ForceLogoutCommand.Execute(null));
@@ -331,14 +333,20 @@ public class OrderTests(Phone phone)
 
     private const string Expired = "[alert] Login Required: Your session has expired. Please re-login.";
 
-    private static async Task ExpectForcedLogout(Func<Task> act) => Assert.Contains(Expired, await Printed(async () =>
+    /// <summary>The action ends the session; the test goes on once the app is quiet again, since the card (on the Home
+    /// tab and in its copy on the settings page) finds the session ended a little later too.</summary>
+    private static async Task ExpectForcedLogout(Func<Task> act)
     {
-        await act();
-        await Phone.Until(() => !Settings.IsLoggedIn && Phone.Shown is TabbedPage && Main.HomeViewModel.Active, "logged out");
-    }));
+        var shown = await Printed(async () =>
+        {
+            await act();
+            await Phone.Until(() => !Settings.IsLoggedIn && Phone.Shown is TabbedPage && Main.HomeViewModel.Active, "logged out");
+        }, quiet: true);
+        Assert.Contains(Expired, shown);
+    }
 
     /// <summary>What the phone prints while the steps run, alerts included.</summary>
-    private static async Task<string> Printed(Func<Task> steps)
+    private static async Task<string> Printed(Func<Task> steps, bool quiet = false)
     {
         var screen = new StringWriter();
         var console = Console.Out;
@@ -346,6 +354,9 @@ public class OrderTests(Phone phone)
         try
         {
             await steps();
+            // Quiet: nothing more printed (alerts, the server's requests) for two seconds.
+            for (var seen = ""; quiet && seen != screen.ToString(); await Task.Delay(2000))
+                seen = screen.ToString();
         }
         finally
         {
