@@ -113,7 +113,12 @@ namespace Microsoft.Maui
                 return _values.TryGetValue(key, out var value) ? value.Deserialize<T>() : defaultValue;
         }
 
-        void Save() => File.WriteAllText(_file, JsonSerializer.Serialize(_values));
+        // Written beside the file and moved over it, so an app killed mid-write keeps its preferences, as on a phone.
+        void Save()
+        {
+            File.WriteAllText(_file + ".new", JsonSerializer.Serialize(_values));
+            File.Move(_file + ".new", _file, true);
+        }
     }
 
     sealed class PhoneFileSystem : IFileSystem

@@ -40,7 +40,10 @@ namespace Firebase.Messaging
             lock (_lock)
             {
                 if (!File.Exists(TokenFile))
-                    File.WriteAllText(TokenFile, Guid.NewGuid().ToString("N"));
+                {
+                    File.WriteAllText(TokenFile + ".new", Guid.NewGuid().ToString("N"));
+                    File.Move(TokenFile + ".new", TokenFile, true);
+                }
                 return new Android.Gms.Tasks.Task(new Token(File.ReadAllText(TokenFile)));
             }
         }

@@ -194,9 +194,7 @@ public class LoyaltyTests(Phone phone)
     public async Task SpecialsShowsTheSpecialAndClearsItsNewBadgeAndAboutUsShowsAboutUs()
     {
         var badge = Tabs.Items[2];
-        // The phone has not seen the store's special yet: the Home tab's topic load finds it new.
-        await Phone.OnMain(() => Settings.LastModifiedSpecial = "");
-        await TapTab(0, () => !string.IsNullOrEmpty(Settings.Special) && badge.BadgeText == "new");
+        await Phone.Until(() => !string.IsNullOrEmpty(Settings.Special) && badge.BadgeText == "new", "the new badge");
         var specials = ((SpecialMainPageViewModel)Find<SpecialMainPage>().BindingContext).SpecialsViewModel;
         await TapTab(2, () => specials.Active && badge.BadgeText == "");
         Assert.Contains("This week's special", specials.HtmlSource.Html);
