@@ -5,44 +5,21 @@ namespace talreZa.Commerce.App.Common;
 // ProductView and TabbedPage add these to their resources, but nothing binds through them, so
 // each hands its value on unchanged.
 
-public class LeftNavigationVisibilityConverter : IValueConverter
+public abstract class UnboundConverter : IValueConverter
 {
     public object Convert(object value, Type targetType, object parameter, CultureInfo culture) => value;
 
     public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture) => throw new NotImplementedException();
 }
 
-public class RightNavigationVisibilityConverter : IValueConverter
-{
-    public object Convert(object value, Type targetType, object parameter, CultureInfo culture) => value;
+public class LeftNavigationVisibilityConverter : UnboundConverter { }
 
-    public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture) => throw new NotImplementedException();
-}
+public class RightNavigationVisibilityConverter : UnboundConverter { }
 
-public class ProductListviewHeightConverter : IValueConverter
-{
-    public object Convert(object value, Type targetType, object parameter, CultureInfo culture) => value;
+public class ProductListviewHeightConverter : UnboundConverter { }
 
-    public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture) => throw new NotImplementedException();
-}
+public class ImageProductVisibilityConverter : UnboundConverter { }
 
-public class ImageProductVisibilityConverter : IValueConverter
-{
-    public object Convert(object value, Type targetType, object parameter, CultureInfo culture) => value;
+public class TabContentItemTemplateConverter : UnboundConverter { }
 
-    public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture) => throw new NotImplementedException();
-}
-
-public class TabContentItemTemplateConverter : IValueConverter
-{
-    public object Convert(object value, Type targetType, object parameter, CultureInfo culture) => value;
-
-    public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture) => throw new NotImplementedException();
-}
-
-public class TabContentIconConverter : IValueConverter
-{
-    public object Convert(object value, Type targetType, object parameter, CultureInfo culture) => value;
-
-    public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture) => throw new NotImplementedException();
-}
+public class TabContentIconConverter : UnboundConverter { }
