@@ -287,12 +287,12 @@ public class SettingsService : BaseService, ISettingsService
                 return false;
             }
 
-            // With multiple users, the logged-in user is removed and every other stored user is
-            // marked logged in in turn, so the last one in the list ends up as the active user;
+            // With multiple users, the logged-in user is removed first, then every other stored user
+            // is marked logged in in turn, so the last one in the list ends up as the active user;
             // with a single stored user, Settings.UserId ends up empty.
             if (Settings.AllowMultipleUser)
             {
-                foreach (var item in uniqueUsers)
+                foreach (var item in uniqueUsers.OrderByDescending(u => u.IsLogin))
                 {
                     if (item.IsLogin)
                     {

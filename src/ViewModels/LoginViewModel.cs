@@ -89,8 +89,8 @@ namespace talreZa.Commerce.App.ViewModels
         public UniqueUser VerifiedUser
         {
             get => _verifiedUser;
-            // The callback runs synchronously inside the setter, so navigation or the not-found
-            // alert happens before CustomerLogin's caller resumes.
+            // The callback runs synchronously inside the setter, so navigation happens before
+            // CustomerLogin's caller resumes.
             set => SetProperty(ref _verifiedUser, value, "UniqueUser", () =>
             {
                 OnUserVerified();
@@ -139,6 +139,11 @@ namespace talreZa.Commerce.App.ViewModels
                         IsBusy = true;
                         LoadingText = $"Verifying Customer {_user.FirstName} {_user.LastName} {_user.Phone}";
                         VerifiedUser = await _loyaltyService.CustomerLogin(_user);
+                        // Only a lookup that found no one shows this alert; OnUserVerified shows none.
+                        if (VerifiedUser == null)
+                        {
+                            await Application.Current.MainPage.DisplayAlert("Login", "Unfortunately we could not find you with the details supplied.\nPlease check the details or contact us for assistance.", "OK");
+                        }
                     }
                 }
             }
@@ -157,13 +162,6 @@ namespace talreZa.Commerce.App.ViewModels
                 IsBusy = false;
             }
 
-            // This also runs after validation fails or an exception occurs, because VerifiedUser
-            // is still null then. The not-found alert then follows the other alert. A not-found
-            // result from the service shows this alert and also the alert from OnUserVerified.
-            if (VerifiedUser == null)
-            {
-                await Application.Current.MainPage.DisplayAlert("Login", "Unfortunately we could not find you with the details supplied.\nPlease check the details or contact us for assistance.", "OK");
-            }
             SetBusyIndicator(false);
         }
 
@@ -213,7 +211,6 @@ namespace talreZa.Commerce.App.ViewModels
             else
             {
                 IsBusy = false;
-                Application.Current.MainPage.DisplayAlert("Login", "Unfortunately we could not find you with the details supplied.\nPlease check the details or contact us for assistance.", "OK");
             }
 
             SetBusyIndicator(false);

@@ -2106,13 +2106,11 @@ namespace talreZa.Commerce.App.ViewModels
                     decimal itemTotal = 0;
                     foreach (var item in this.ShoppingCartViewModel.CartItems)
                     {
-                        // This total groups rows by ProductId, not by ID as the cart view does.
-                        // Two cart lines for the same product are therefore counted once here,
-                        // with their condiment prices pooled.
-                        if (!productIdProcessed.Any(x => x == item.ProductId))
+                        // Rows are grouped by the cart line's ID, as the cart view does.
+                        if (!productIdProcessed.Any(x => x == item.ID.ToString()))
                         {
                             decimal totalOthersPrice = 0;
-                            var others = this.ShoppingCartViewModel.CartItems.Where(x => x.ProductId == item.ProductId).ToList();
+                            var others = this.ShoppingCartViewModel.CartItems.Where(x => x.ID == item.ID).ToList();
                             if (others != null && others.Count > 0)
                             {
                                 foreach (var o in others)
@@ -2129,7 +2127,7 @@ namespace talreZa.Commerce.App.ViewModels
                             // price 4.00 and condiments "$0.50" and "$0.00" give 3 × 4.50 = 13.50.
                             itemTotal += (decimal)item.Quantity * (item.Price + totalOthersPrice);
 
-                            productIdProcessed.Add(item.ProductId);
+                            productIdProcessed.Add(item.ID.ToString());
                         }
                     }
                     LowerHeaderText = "$" + itemTotal.ToString("###,##0.00");

@@ -19,12 +19,20 @@ if (!string.IsNullOrEmpty(serverUrl))
 var activity = new MainActivity();
 activity.PerformCreate(null);
 
-// The person presses the phone's Back button: a line "back" on standard input.
+// The person presses the phone's Back button: a line "back" on standard input. A line "resume": the
+// person switches to another app and back (Android stops the activity, then restarts it).
 new Thread(() =>
 {
     while (Console.ReadLine() is string line)
         if (line.Trim() == "back")
             MainThread.BeginInvokeOnMainThread(() => ((IWindow)Microsoft.Maui.Controls.Application.Current.Windows[0]).BackButtonClicked());
+        else if (line.Trim() == "resume")
+            MainThread.BeginInvokeOnMainThread(() =>
+            {
+                var window = (IWindow)Microsoft.Maui.Controls.Application.Current.Windows[0];
+                window.Stopped();
+                window.Resumed();
+            });
 }) { IsBackground = true }.Start();
 
 Looper.Loop();

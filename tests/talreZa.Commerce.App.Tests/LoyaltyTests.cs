@@ -102,6 +102,23 @@ public class LoyaltyTests(Phone phone)
     }
 
     [Fact]
+    public async Task ALoginAttemptShowsOneAlert()
+    {
+        var number = NewPhone();
+        await SignUp(number);
+        await LogOut();
+        var login = Main.LoginViewModel;
+        await Go(Main.HomeViewModel.ExistingCustomerCommand, () => login.Active);
+        await LogIn("Jane", "Citizen", number);
+        await Phone.Until(() => Main.AccessCodeViewModel.Active);
+        await Go(Main.AccessCodeViewModel.Cancel, LoggedOutHome);
+        await Go(Main.HomeViewModel.ExistingCustomerCommand, () => login.Active);
+        Assert.Equal("Login: Please input your login details", Assert.Single(await Alerts(() => LogIn("", "", ""))));
+        Assert.StartsWith("Login: Unfortunately we could not find you", Assert.Single(await Alerts(() => LogIn("Jane", "Nobody", number))));
+        await Go(login.CancelCommand, LoggedOutHome);
+    }
+
+    [Fact]
     public async Task PinIsCheckedResentAndLogsTheCustomerIn()
     {
         var number = NewPhone();
@@ -237,6 +254,19 @@ public class LoyaltyTests(Phone phone)
 
         // Logging out the current user makes the other stored user current.
         await Go((await OpenSettings()).ForceLogoutCommand, () => Settings.UserId == second && card.Active && card.IsFinishedLoading && card.CustomerFullName == "Bill Citizen");
+        await LogOut();
+        await StoreSettings(("AllowMultipleUser", false));
+    }
+
+    [Fact]
+    public async Task LoggingOutTheUserStoredLastShowsTheOtherUsersCard()
+    {
+        await StoreSettings(("AllowMultipleUser", true));
+        var first = await SignUp(NewPhone(), "Anne");
+        var card = Main.CustomerViewModel;
+        await Go(card.AddUser, LoggedOutHome);
+        await SignUp(NewPhone(), "Bill");
+        await Go((await OpenSettings()).ForceLogoutCommand, () => Settings.UserId == first && Settings.IsLoggedIn && card.Active && card.IsFinishedLoading && card.CustomerFullName == "Anne Citizen");
         await LogOut();
         await StoreSettings(("AllowMultipleUser", false));
     }
@@ -462,6 +492,15 @@ public class LoyaltyTests(Phone phone)
     {
         var line = await Printed("[alert] " + title, act);
         return line["[alert] ".Length..line.LastIndexOf(" [")];
+    }
+
+    /// <summary>Every alert the action brings up, as "Title: Message" (those that follow the first within half a second too).</summary>
+    private static async Task<List<string>> Alerts(Func<Task> act)
+    {
+        var mark = Screen.Count;
+        await Alert("", act);
+        await Task.Delay(500);
+        return Screen.After(mark).Where(l => l.StartsWith("[alert] ")).Select(l => l["[alert] ".Length..l.LastIndexOf(" [")]).ToList();
     }
 
     /// <summary>A copy of what the phone prints; Phone.Alert sees only the alerts with two buttons.</summary>

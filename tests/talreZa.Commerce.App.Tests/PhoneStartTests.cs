@@ -66,6 +66,20 @@ public class PhoneStartTests : IAsyncLifetime
     }
 
     [Fact]
+    public async Task ResumeWarnsAgainOfASettingsUpdate()
+    {
+        const string SettingsUpdate = "[alert] Settings update: The app has received an update";
+        using (var first = Launch())
+            await first.Until(TabbedPageShown);
+        StoreServer.SetSetting(_server, "App.EnableLoyalty", "0");
+        using var phone = Launch();
+        await phone.Until(SettingsUpdate);
+        await phone.Until(TabbedPageShown);
+        phone.Process.StandardInput.WriteLine("resume");
+        await phone.Until(SettingsUpdate, times: 2);
+    }
+
+    [Fact]
     public async Task AnOfflineStartShowsNoConnectivity()
     {
         using var phone = Launch(("PHONE_OFFLINE", "1"));
@@ -107,13 +121,13 @@ public class PhoneStartTests : IAsyncLifetime
 
         public Process Process { get; }
 
-        /// <summary>Waits (60 s at most) until a printed line contains the text; returns the lines printed so far.</summary>
-        public async Task<List<string>> Until(string text)
+        /// <summary>Waits (60 s at most) until that many printed lines contain the text; returns the lines printed so far.</summary>
+        public async Task<List<string>> Until(string text, int times = 1)
         {
             for (int i = 0; i < 600; i++)
             {
                 lock (_lines)
-                    if (_lines.Any(l => l.Contains(text)))
+                    if (_lines.Count(l => l.Contains(text)) >= times)
                         return _lines.ToList();
                 await Task.Delay(100);
             }

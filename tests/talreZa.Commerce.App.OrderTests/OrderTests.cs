@@ -134,6 +134,22 @@ public class OrderTests(Phone phone)
     }
 
     [Fact]
+    public async Task CheckoutShowsTheCartsTotalWithTwoLinesOfOneProduct()
+    {
+        await LogIn();
+        var customer = int.Parse(Settings.UserId);
+        await Post("AddToCart", new { productId = "101", qty = 2, customerId = customer, condiments = new[] { new { CondimentID = "12" } } });
+        await Post("AddToCart", new { productId = "101", qty = 1, customerId = customer, condiments = new[] { new { CondimentID = "13" } } });
+        await Post("AddToCart", new { productId = "301", qty = 1, customerId = customer, condiments = Array.Empty<object>() });
+        await OpenOrderTab();
+        await Phone.OnMain(() => Order.LoadOrderCommand.Execute(null));
+        await Phone.Until(() => Order.ShoppingCartViewModel.Active && Order.LowerHeaderText == "$19.30", "cart");
+        await Checkout();
+        Assert.Equal("$19.30", Order.LowerHeaderText);
+        await LogOut();
+    }
+
+    [Fact]
     public async Task CheckoutPlacesTheOrderForTheChosenPickupSlotAndRecurrence()
     {
         await LogIn();
