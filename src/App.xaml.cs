@@ -359,7 +359,7 @@ public partial class App : Application
 
             if (Settings.EnableXpressOrdering)
             {
-                await (orderPage.BindingContext as OrderViewModel).ReloadOrderPage(orderViewState);
+                await (page.BindingContext as OrderViewModel).ReloadOrderPage(orderViewState);
             }
         }
     }

@@ -2,6 +2,7 @@ using Android;
 using Android.App;
 using Android.Content.PM;
 using Android.Gms.Common;
+using Android.Gms.Extensions;
 using Android.OS;
 using Android.Runtime;
 using AndroidX.AppCompat.App;
@@ -43,10 +44,8 @@ namespace talreZa.Commerce.App
             var metrics = Resources.DisplayMetrics;
             var width = metrics.WidthPixels;
             var height = metrics.HeightPixels;
-            var w = 1440;
-            var h = 3040;
-            metrics.Ydpi = 537f;
-            metrics.Xdpi = 537f;
+            var w = width;
+            var h = height;
             var realHeightInches = (h / metrics.Ydpi);
             var realWidthInches = (w / metrics.Xdpi);
             var d1 = Math.Pow(realWidthInches, 2);
@@ -84,7 +83,7 @@ namespace talreZa.Commerce.App
             {
                 try
                 {
-                    var token = FirebaseMessaging.Instance.GetToken().GetResult(Java.Lang.Class.FromType(typeof(InstallationTokenResult))).ToString();
+                    var token = (await FirebaseMessaging.Instance.GetToken().AsAsync<Java.Lang.Object>()).ToString();
 
                     if (token != Settings.DeviceToken)
                     {
@@ -194,7 +193,8 @@ namespace talreZa.Commerce.App
         {
             try
             {
-                return GoogleCredential.FromStream(await FileSystem.Current.OpenAppPackageFileAsync("firebase-adminsdk.json"));
+                using var stream = await FileSystem.Current.OpenAppPackageFileAsync("firebase-adminsdk.json");
+                return GoogleCredential.FromStream(stream);
             }
             catch (Exception ex)
             {
@@ -205,9 +205,9 @@ namespace talreZa.Commerce.App
 
         private class DeleteTokenCompleteListener : Java.Lang.Object, Android.Gms.Tasks.IOnCompleteListener
         {
-            public void OnComplete(Android.Gms.Tasks.Task task)
+            public async void OnComplete(Android.Gms.Tasks.Task task)
             {
-                Settings.DeviceToken = FirebaseMessaging.Instance.GetToken().GetResult(Java.Lang.Class.FromType(typeof(InstallationTokenResult))).ToString();
+                Settings.DeviceToken = (await FirebaseMessaging.Instance.GetToken().AsAsync<Java.Lang.Object>()).ToString();
             }
         }
     }

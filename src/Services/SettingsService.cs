@@ -287,11 +287,12 @@ public class SettingsService : BaseService, ISettingsService
                 return false;
             }
 
-            // With multiple users, the logged-in user is removed first, then every other stored user
-            // is marked logged in in turn, so the last one in the list ends up as the active user;
-            // with a single stored user, Settings.UserId ends up empty.
+            // With multiple users, the logged-in user is removed first, then the first other stored
+            // user is marked logged in and becomes the active user; with a single stored user,
+            // Settings.UserId ends up empty.
             if (Settings.AllowMultipleUser)
             {
+                bool switched = false;
                 foreach (var item in uniqueUsers.OrderByDescending(u => u.IsLogin))
                 {
                     if (item.IsLogin)
@@ -300,8 +301,9 @@ public class SettingsService : BaseService, ISettingsService
                         Settings.UserId = string.Empty;
                         Settings.IsLoggedIn = false;
                     }
-                    else
+                    else if (!switched)
                     {
+                        switched = true;
                         item.IsLogin = true;
                         Settings.UserId = item.CustomerId;
                         Settings.IsLoggedIn = true;

@@ -89,8 +89,7 @@ namespace talreZa.Commerce.App.Services
                 {
                     result = new ShoppingCart() { StatusCode = StatusCode.Forbidden };
                 }
-
-                if (response.Data != null)
+                else if (response.Data != null)
                 {
                     result = response.Data.FirstOrDefault();
                 }
@@ -140,8 +139,7 @@ namespace talreZa.Commerce.App.Services
                     result = new List<Order>();
                     result.Add(new Order() { StatusCode = response.ResultStatus.StatusCode });
                 }
-
-                if (response.Data != null)
+                else if (response.Data != null)
                 {
                     result = response.Data;
                 }

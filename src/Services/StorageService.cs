@@ -65,10 +65,6 @@ public class StorageService : IStorageService
     {
 
     }
-    /// <summary>
-    /// Item is not among the created tables, so the Item queries depend on that table existing
-    /// already.
-    /// </summary>
     public async Task CreateTables()
     {
         await _db.CreateTableAsync<Dictionary>();
@@ -76,6 +72,7 @@ public class StorageService : IStorageService
         await _db.CreateTableAsync<ForgotPINRequest>();
         await _db.CreateTableAsync<UniqueUser>();
         await _db.CreateTableAsync<Topic>();
+        await _db.CreateTableAsync<Item>();
     }
     #endregion
 

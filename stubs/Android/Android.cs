@@ -79,9 +79,9 @@ namespace Android.Util
     public class DisplayMetrics : Java.Lang.Object
     {
         public int WidthPixels => 1080;
-        public int HeightPixels => 2400;
-        public float Xdpi { get; set; } = 420f;
-        public float Ydpi { get; set; } = 420f;
+        public int HeightPixels => 2340;
+        public float Xdpi => 400f;
+        public float Ydpi => 400f;
     }
 }
 

@@ -37,15 +37,18 @@ namespace Firebase.Messaging
 
         public Android.Gms.Tasks.Task GetToken()
         {
-            lock (_lock)
+            return new Android.Gms.Tasks.Task(() =>
             {
-                if (!File.Exists(TokenFile))
+                lock (_lock)
                 {
-                    File.WriteAllText(TokenFile + ".new", Guid.NewGuid().ToString("N"));
-                    File.Move(TokenFile + ".new", TokenFile, true);
+                    if (!File.Exists(TokenFile))
+                    {
+                        File.WriteAllText(TokenFile + ".new", Guid.NewGuid().ToString("N"));
+                        File.Move(TokenFile + ".new", TokenFile, true);
+                    }
+                    return new Token(File.ReadAllText(TokenFile));
                 }
-                return new Android.Gms.Tasks.Task(new Token(File.ReadAllText(TokenFile)));
-            }
+            });
         }
 
         public Android.Gms.Tasks.Task DeleteToken()
@@ -53,7 +56,7 @@ namespace Firebase.Messaging
             lock (_lock)
                 File.Delete(TokenFile);
             Console.WriteLine("[phone] messaging token deleted");
-            return new Android.Gms.Tasks.Task(null);
+            return new Android.Gms.Tasks.Task(() => null);
         }
 
         sealed class Token : Java.Lang.Object

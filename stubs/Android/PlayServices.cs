@@ -1,6 +1,5 @@
 // Stands in for Google Play services (Android.Gms.*): availability on this phone, and the Task
-// type its APIs and Firebase answer with.
-using System.Collections.Generic;
+// type its APIs and Firebase answer with, awaited through AsAsync.
 
 namespace Android.Gms.Common
 {
@@ -28,20 +27,27 @@ namespace Android.Gms.Tasks
         void OnComplete(Task task);
     }
 
-    // A task that has already completed with its result.
+    // A task whose work runs on another thread and completes later, as on Android.
     public class Task : Java.Lang.Object
     {
-        readonly Java.Lang.Object _result;
+        internal readonly System.Threading.Tasks.Task<Java.Lang.Object> Work;
 
-        public Task(Java.Lang.Object result) => _result = result;
+        public Task(System.Func<Java.Lang.Object> work) => Work = System.Threading.Tasks.Task.Run(work);
 
-        public Java.Lang.Object GetResult(Java.Lang.Class exceptionType) => _result;
-
-        // As on Android, listeners are called on the main thread.
+        // As on Android, listeners are called on the main thread once the task is complete.
         public Task AddOnCompleteListener(IOnCompleteListener listener)
         {
-            Android.OS.Looper.MainLooper.Post(() => listener.OnComplete(this));
+            Work.ContinueWith(_ => Android.OS.Looper.MainLooper.Post(() => listener.OnComplete(this)));
             return this;
         }
+    }
+}
+
+namespace Android.Gms.Extensions
+{
+    public static class TasksExtensions
+    {
+        public static async System.Threading.Tasks.Task<TResult> AsAsync<TResult>(this Android.Gms.Tasks.Task task) where TResult : Java.Lang.Object =>
+            (TResult)await task.Work;
     }
 }

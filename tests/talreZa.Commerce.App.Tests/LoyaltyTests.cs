@@ -338,13 +338,15 @@ public class LoyaltyTests(Phone phone)
         var storage = ServiceHelper.GetService<IStorageService>();
         await storage.SaveUniqueUserAsync(new UniqueUser { CustomerId = "9002", IsLogin = true });
         await storage.SaveUniqueUserAsync(new UniqueUser { CustomerId = "9003" });
+        await storage.SaveUniqueUserAsync(new UniqueUser { CustomerId = "9004" });
         (Settings.UserId, Settings.IsLoggedIn, Settings.AllowMultipleUser) = ("9002", true, true);
         try
         {
             Assert.True(await ServiceHelper.GetService<ISettingsService>().HandleForceLogout());
-            var left = Assert.Single(await storage.GetUniqueUsersAsync());
-            Assert.Equal(("9003", true), (left.CustomerId, left.IsLogin));
+            Assert.Equal([("9003", true), ("9004", false)], (await storage.GetUniqueUsersAsync()).Select(u => (u.CustomerId, u.IsLogin)));
             Assert.Equal(("9003", true), (Settings.UserId, Settings.IsLoggedIn));
+            Assert.True(await ServiceHelper.GetService<ISettingsService>().HandleForceLogout());
+            Assert.Equal(("9004", true), (Settings.UserId, Settings.IsLoggedIn));
             Assert.True(await ServiceHelper.GetService<ISettingsService>().HandleForceLogout());
             Assert.Equal(("", false), (Settings.UserId, Settings.IsLoggedIn));
         }

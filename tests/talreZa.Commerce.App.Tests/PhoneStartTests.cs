@@ -12,8 +12,8 @@ public class PhoneStyleTests
     [Fact]
     public async Task StartPicksTheDeviceStyleFromTheScreenSize()
     {
-        // MainActivity measures 6.3 inches (its fixed 1440 x 3040 pixels at 537 dpi): neither small nor medium.
-        Assert.Equal(6.3, App.ScreenSizeInInches);
+        // MainActivity measures the phone's 1080 x 2340 pixels at 400 dpi: 6.4 inches, neither small nor medium.
+        Assert.Equal(6.4, App.ScreenSizeInInches);
         var styles = await Phone.OnMain(() => Application.Current.Resources.MergedDictionaries.ToList());
         Assert.Single(styles, d => d is GeneralDevicesStyle);
         Assert.DoesNotContain(styles, d => d is SmallDevicesStyle || d is MediumDevicesStyle);
@@ -52,6 +52,16 @@ public class PhoneStartTests : IAsyncLifetime
             Assert.Contains(TokenDeleted, await first.Until(TabbedPageShown));
         using var second = Launch();
         Assert.DoesNotContain(TokenDeleted, await second.Until(TabbedPageShown));
+    }
+
+    [Fact]
+    public async Task AStartDropsATokenThatChangedSinceItWasStored()
+    {
+        using (var first = Launch())
+            await first.Until(TabbedPageShown);
+        File.WriteAllText(Path.Combine(_dataDir, "messaging-token"), "renewed");
+        using var second = Launch();
+        await second.Until(TokenDeleted);
     }
 
     [Fact]

@@ -30,6 +30,16 @@ public class ServiceTests
     }
 
     [Fact]
+    public async Task ANewDatabaseKeepsItems()
+    {
+        var storage = new StorageService(new TempDatabase());
+        await storage.CreateTables();
+
+        await storage.SaveItemAsync(new Item { Id = Guid.Empty.ToString(), Text = "Milk" });
+        Assert.Equal("Milk", (await storage.GetItemsNotDoneAsync()).Single().Text);
+    }
+
+    [Fact]
     public void ANewerStoreVersionIsOnlyOneWithThreeHigherParts()
     {
         var platform = new PlatformService();
