@@ -482,9 +482,10 @@ public class CustomerViewModel : BaseViewModel
         {
             if (!VerifiedPoint.HasLoggedOut)
             {
-                // If parsing fails, the value stays 0 and the balance shows 0. Convert.ToInt32
-                // rounds to even, so "12.5" becomes 12 and "13.5" becomes 14.
-                decimal.TryParse(VerifiedPoint.LoyaltyPoints, out decimal myIntValue);
+                // The server writes the points with a dot whatever the device culture. If parsing
+                // fails, the value stays 0 and the balance shows 0. Convert.ToInt32 rounds to even,
+                // so "12.5" becomes 12 and "13.5" becomes 14.
+                decimal.TryParse(VerifiedPoint.LoyaltyPoints, NumberStyles.Number, CultureInfo.InvariantCulture, out decimal myIntValue);
                 CurrentPoints = Convert.ToInt32(myIntValue);
 
                 // Title-cases the stored names with fixed en-AU rules, so "jane doe" becomes "Jane

@@ -91,7 +91,7 @@ namespace talreZa.Commerce.App.ViewModels
             get => _verifiedUser;
             // The callback runs synchronously inside the setter, so navigation happens before
             // CustomerLogin's caller resumes.
-            set => SetProperty(ref _verifiedUser, value, "UniqueUser", () =>
+            set => SetProperty(ref _verifiedUser, value, nameof(VerifiedUser), () =>
             {
                 OnUserVerified();
             });
@@ -185,10 +185,9 @@ namespace talreZa.Commerce.App.ViewModels
 
                 LoadingText = $"Access Code model is constructed. {_user.CustomerId} {_user.Email}{Environment.NewLine}";
                 // Tags are in the form "id:{CustomerId},email:{Email}". An email containing the
-                // matched domain gets ",DEBUG" appended. A null email would throw at the Contains
-                // call.
+                // matched domain gets ",DEBUG" appended; a customer with no email on record gets none.
                 Settings.SubscriptionTags = string.Format("id:{0},email:{1}", _user.CustomerId, _user.Email);
-                if (_user.Email.Contains("commercestar.example"))
+                if (_user.Email?.Contains("commercestar.example") == true)
                 {
                     Settings.SubscriptionTags += string.Format(",DEBUG");
                 }

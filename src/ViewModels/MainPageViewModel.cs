@@ -309,7 +309,7 @@ namespace talreZa.Commerce.App.ViewModels
 
     /// <summary>
     /// Constructing this message switches the screen to sign-in as a side effect, before it is ever
-    /// sent. TransactionHistoryViewModel is not deactivated here.
+    /// sent.
     /// </summary>
     public class NavigateToLoginPageMessage : ValueChangedMessage<MainPageViewModel>
     {
@@ -321,6 +321,7 @@ namespace talreZa.Commerce.App.ViewModels
             viewModel.AccessCodeViewModel.Active = false;
             viewModel.LoyaltyBenefitViewModel.Active = false;
             viewModel.CustomerViewModel.Active = false;
+            viewModel.TransactionHistoryViewModel.Active = false;
         }
     }
     

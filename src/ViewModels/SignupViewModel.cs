@@ -84,7 +84,7 @@ namespace talreZa.Commerce.App.ViewModels
             get => _verifiedUser;
             // Any non-null value assigned here runs OnUserVerified, so the login result in
             // PerformSignUp drives navigation and the saved settings through this setter.
-            set => SetProperty(ref _verifiedUser, value, nameof(UniqueUser), OnUserVerified);
+            set => SetProperty(ref _verifiedUser, value, nameof(VerifiedUser), OnUserVerified);
         }
 
         public HtmlWebViewSource HtmlSource
@@ -227,7 +227,7 @@ namespace talreZa.Commerce.App.ViewModels
                 Settings.CustomerFullName = $"{textInfo.ToTitleCase(_user.FirstName)} {textInfo.ToTitleCase(_user.LastName)}";
                 this.LoadingText = $"Access Code model is constructed. {_user.CustomerId} {_user.Email}{Environment.NewLine}";
                 Settings.SubscriptionTags = string.Format("id:{0},email:{1}", _user.CustomerId, _user.Email);
-                if (_user.Email.Contains("talreza.com"))
+                if (_user.Email?.Contains("talreza.com") == true)
                 {
                     Settings.SubscriptionTags += string.Format(",DEBUG");
                 }

@@ -140,14 +140,19 @@ namespace talreZa.Commerce.App.ViewModels
                     // the user's address and clears the send flags.
                     DisplayPopup = true; // let's display the receipt first before loading because it takes lot of time. Will refresh anyway.
                     // InvoiceUrl must split on '.' into exactly three parts. For "inv.abc.png" the
-                    // URL is BaseAPIServiceUrl/inv/abc.png; any other shape keeps the previous
-                    // receipt's values.
+                    // URL is BaseAPIServiceUrl/inv/abc.png; any other shape shows no image.
                     var urlSplitted = receipt.InvoiceUrl.Split('.');
                     if (urlSplitted != null && urlSplitted.Length == 3)
                     {
                         _imageSourceUri = new Uri(App.BaseAPIServiceUrl + "/" + urlSplitted[0] + "/" + urlSplitted[1] + "." + urlSplitted[2]);
                         ReceiptSource = _imageSourceUri;
                         ReceiptHtml = $"<html><body style=\"width:100%\"><div><img style=\"width:100%\" src=\"{_imageSourceUri}\" alt='receipt'/></div></body></html>";
+                        ReceiptOrderId = receipt.OrderId;
+                    }
+                    else
+                    {
+                        ReceiptSource = null;
+                        ReceiptHtml = "<html><body></body></html>";
                         ReceiptOrderId = receipt.OrderId;
                     }
                 }

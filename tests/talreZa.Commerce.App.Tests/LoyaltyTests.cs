@@ -203,6 +203,10 @@ public class LoyaltyTests(Phone phone)
         await Phone.Until(() => history.SendSuccess && !history.SendFail && !history.SendEnabled);
         await Phone.OnMain(() => Button(popup, "Close").SendClicked());
         await Phone.Until(() => !history.DisplayPopup && !popup.IsOpen);
+
+        // The login message, built while the history shows, leaves the login section alone on show.
+        await Phone.OnMain(() => new NavigateToLoginPageMessage(Main));
+        Assert.True(Main.LoginViewModel.Active && !history.Active);
         await TapTab(0, () => Main.CustomerViewModel.Active);
         await LogOut();
     }
