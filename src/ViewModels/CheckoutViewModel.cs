@@ -426,9 +426,9 @@ namespace talreZa.Commerce.App.ViewModels
 									// Reads the StoreOpenDays property whose name matches the
 									// weekday, for example "Monday", and parses it as a bool. A
 									// null value leaves isOpenDay unchanged, and an unparsable one
-									// makes it false. The check uses the server's weekday, not the
-									// pickup date's.
-									var storeopendaysvalue = ShippingOption.StoreOpenDays.GetType().GetProperty(ServerCurrentTime.DayOfWeek.ToString()).GetValue(ShippingOption.StoreOpenDays);
+									// makes it false. The check uses the weekday of the rounded date,
+									// which becomes the pickup's.
+									var storeopendaysvalue = ShippingOption.StoreOpenDays.GetType().GetProperty(new DateTime(year, month, day).DayOfWeek.ToString()).GetValue(ShippingOption.StoreOpenDays);
 									if (storeopendaysvalue != null)
 									{
 										bool.TryParse(storeopendaysvalue.ToString(), out isOpenDay);
@@ -476,10 +476,10 @@ namespace talreZa.Commerce.App.ViewModels
 								// and for next day, default at start trading time
 								if (!string.IsNullOrEmpty(Settings.EndTradingTime))
 								{
-									// Past closing time today, the pickup moves to the next
-									// allowed date at the start trading time. An empty
-									// StartTradingTime parses as 00:00.
-									if (ShippingOption.PickupDate.Date == ServerCurrentTime.Date && pickupdate.TimeOfDay > ParseTime(Settings.EndTradingTime))
+									// A pickup that, with its lead minutes, reaches closing time
+									// today moves to the next allowed date at the start trading
+									// time. An empty StartTradingTime parses as 00:00.
+									if (ShippingOption.PickupDate.Date == ServerCurrentTime.Date && pickupdate.TimeOfDay.Add(TimeSpan.FromMinutes(timeAdditional)) >= ParseTime(Settings.EndTradingTime))
 									{
 										ShippingOption.PickupDate = GetNextAllowedDate(ShippingOption.PickupDate);
 										pickupdate = new DateTime(ShippingOption.PickupDate.Year, ShippingOption.PickupDate.Month, ShippingOption.PickupDate.Day, ParseTime(Settings.StartTradingTime).Hours, ParseTime(Settings.StartTradingTime).Minutes, 0);
@@ -493,19 +493,20 @@ namespace talreZa.Commerce.App.ViewModels
 								{
 									var excludedfrom = ParseTime(Settings.ExcludeTradingTimeFrom);
 									var excludedto = ParseTime(Settings.ExcludeTradingTimeTo);
-										// The excluded window is half-open. A time equal to
-										// ExcludeTradingTimeFrom is moved to ExcludeTradingTimeTo,
-										// while one equal to ExcludeTradingTimeTo stays.
-										if (pickupdate.TimeOfDay >= ParseTime(Settings.ExcludeTradingTimeFrom) && pickupdate.TimeOfDay < ParseTime(Settings.ExcludeTradingTimeTo))
+										// The excluded window is half-open and holds the pickup with
+										// its lead minutes. A time equal to ExcludeTradingTimeFrom is
+										// moved to ExcludeTradingTimeTo, while one equal to
+										// ExcludeTradingTimeTo stays.
+										if (pickupdate.TimeOfDay.Add(TimeSpan.FromMinutes(timeAdditional)) >= ParseTime(Settings.ExcludeTradingTimeFrom) && pickupdate.TimeOfDay.Add(TimeSpan.FromMinutes(timeAdditional)) < ParseTime(Settings.ExcludeTradingTimeTo))
 										{
 											pickupdate = new DateTime(ShippingOption.PickupDate.Year, ShippingOption.PickupDate.Month, ShippingOption.PickupDate.Day, ParseTime(Settings.ExcludeTradingTimeTo).Hours, ParseTime(Settings.ExcludeTradingTimeTo).Minutes, 0);
 											ShippingOption.PickupDate = pickupdate;
 										}
 								}
 
-								// The additional lead minutes are applied after all trading-hour
-								// adjustments, so the result can land past closing or inside the
-								// excluded window. For example, 17:50 plus 30 gives 18:20.
+								// The additional lead minutes are applied last; the checks above
+								// counted them, so the result stays before closing and outside the
+								// excluded window. For example, 17:45 plus 30 gives 18:15.
 								pickupdate = pickupdate.AddMinutes(timeAdditional);
                                 ShippingOption.PickupDate = ShippingOption.PickupDate.AddMinutes(timeAdditional);
                                 ShippingOption.PickupTime = pickupdate.ToString("HH:mm");
@@ -675,14 +676,15 @@ namespace talreZa.Commerce.App.ViewModels
 					mod = mod - 60;
                 }
 
-				// Hours run up to and including endHour, and up to 24 when no end time is set.
-				// Only today's list filters by startingHour. Only other days skip the excluded
-				// hours, and a starting hour inside the exclusion is already moved past it.
-				for (int hr = startingHour; hr <= 24; hr++)
+				// Hours run up to endHour, which is left out when closing is on its full hour, and
+				// up to 23 when no end time is set. Only today's list filters by startingHour. Every
+				// day skips the excluded hours, and a starting hour inside the exclusion is already
+				// moved past it.
+				for (int hr = startingHour; hr < 24; hr++)
 				{
 					if (!string.IsNullOrEmpty(Settings.EndTradingTime))
 					{ 
-						if (hr > endHour)
+						if (hr > endHour || hr == endHour && ParseTime(Settings.EndTradingTime).Minutes == 0)
 						{
 							break;
 						}
@@ -692,7 +694,7 @@ namespace talreZa.Commerce.App.ViewModels
                     { 
 						if(isToday)
                         { 
-							if(hr >= startingHour)
+							if(hr >= startingHour && !(hr >= excludeFromHour && hr < excludeToHour))
                             {
 								hours.Add("0" + hr.ToString());
 							}
@@ -720,7 +722,7 @@ namespace talreZa.Commerce.App.ViewModels
                     {
 						if (isToday)
 						{
-							if (hr >= startingHour)
+							if (hr >= startingHour && !(hr >= excludeFromHour && hr < excludeToHour))
 							{
 								hours.Add(hr.ToString());
 							}
@@ -748,15 +750,14 @@ namespace talreZa.Commerce.App.ViewModels
 				}
 
                 bool isfirsttime = true;
-                // The first minute is mod itself unless it is 0; after that the increment is added
-                // each step, stopping before 60. With mod 20 and increment 15 this gives 20, 35,
-                // 50. With mod 0 it gives 15, 30, 45, so minute 00 is never offered. The same
-                // minute list serves every hour.
+                // The first minute is mod itself; after that the increment is added each step,
+                // stopping before 60. With mod 20 and increment 15 this gives 20, 35, 50. With mod
+                // 0 it gives 00, 15, 30, 45. The same minute list serves every hour.
                 for (int min = mod; min < 60;)
 				{
-					// The increment is read again from Settings here. A zero increment with a mod
-					// of 0 would loop forever.
-					if (!isfirsttime || min == 0)
+					// The increment is read again from Settings here. A zero increment would loop
+					// forever.
+					if (!isfirsttime)
 					{
 						min += minutesincrement;
 					}
@@ -766,8 +767,8 @@ namespace talreZa.Commerce.App.ViewModels
 					}
 					else
 					{
-						// A minute of 0 would not be padded, but the loop above never emits it.
-						if (min > 0 && min < 10)
+						// Minutes under 10, 0 included, get a leading zero.
+						if (min < 10)
 						{
 							minutes.Add(string.Format("0{0}", min));
 						}
@@ -788,14 +789,14 @@ namespace talreZa.Commerce.App.ViewModels
                 InitialAvailableMinute.Clear();
                 InitialAvailableMinute.AddRange(minutes);
 
-                // First throws InvalidOperationException if either list is empty, for example when
-                // the start is already past endHour.
+                // Neither list is empty: SetPickup keeps today as the first date offered only while
+                // a slot is left before closing.
                 ShippingOption.PickupTime = hours.First() + ":" + minutes.First();
-                var displaytime = hours.First() + ":" + minutes.First();
+                var displaytime = DateTime.Today.Add(ParseTime(ShippingOption.PickupTime)).ToString("hh:mm");
                 int hourformat;
                 int.TryParse(hours.First(), out hourformat);
-                // The display uses 24-hour digits with an AM or PM suffix, so 14:30 shows as
-                // "14:30 PM".
+                // The display uses 12-hour digits with an AM or PM suffix, as SetPickup shows it,
+                // so 14:30 shows as "02:30 PM".
                 if (hourformat < 12)
                     displaytime += " AM";
                 else
@@ -825,9 +826,9 @@ namespace talreZa.Commerce.App.ViewModels
 
 		/// <summary>
 		/// Searches up to seven days after sourceDate for a weekday marked open that is not in
-		/// DisabledDates. If it finds a blocked open day, it recurses from that day and keeps
-		/// looping, so later iterations overwrite the recursive result. If nothing matches, it
-		/// returns sourceDate plus seven days. A null or unparsable flag counts as closed.
+		/// DisabledDates. If it finds a blocked open day, it returns what a search from that day
+		/// finds. If nothing matches, it returns sourceDate plus seven days. A null or unparsable
+		/// flag counts as closed.
 		/// </summary>
 		private DateTime GetNextAllowedDate(DateTime sourceDate)
         {
@@ -849,7 +850,7 @@ namespace talreZa.Commerce.App.ViewModels
 						}
 						else
 						{
-							allowedDate = GetNextAllowedDate(allowedDate);
+							return GetNextAllowedDate(allowedDate);
 						}
 					}
 				}

@@ -65,7 +65,7 @@ namespace talreZa.Commerce.App.Views
             var model = (CheckoutViewModel)BindingContext;
             string hour = model.InitialAvailableHours[pickupTime.Columns[0].SelectedIndex];
             model.ShippingOption.PickupTime = hour + ":" + model.InitialAvailableMinute[pickupTime.Columns[1].SelectedIndex];
-            model.SelectedTimeString = model.ShippingOption.PickupTime + (int.Parse(hour) < 12 ? " AM" : " PM");
+            model.SelectedTimeString = DateTime.Today.Add(model.ParseTime(model.ShippingOption.PickupTime)).ToString("hh:mm") + (int.Parse(hour) < 12 ? " AM" : " PM");
         }
     }
 }

@@ -252,17 +252,34 @@ public class OrderTests(Phone phone)
     [Fact]
     public async Task PickupSlotsFollowTradingHoursIncrementAndLeadTime()
     {
-        // Store: 7:00-20:00, 15-minute increments, 15 minutes' lead time (the stand-in's seed).
-        var slots = await Phone.OnMain(() => new[] { "14/12/2026 10:07", "14/12/2026 5:50", "14/12/2026 20:40" }.Select(now =>
+        // Store: 7:00-20:00 (the last slot before closing), 15-minute increments, 15 minutes' lead time (the stand-in's seed).
+        await Phone.Until(() => Settings.PickupTimeIncrement > 0, "store settings");
+        string Slots(string now)
         {
             var model = new CheckoutViewModel { ShippingOption = new ShippingOption { ServerCurrentTime = now, StoreOpenDays = new StoreOpenDays { Monday = true, Tuesday = true } } };
             model.SetPickup().Wait();
             model.SetPickupTime().Wait();
             return $"{model.ShippingOption.PickupDate:dd HH:mm} {model.SelectedTimeString} [{string.Join(",", model.InitialAvailableHours)}] [{string.Join(",", model.InitialAvailableMinute)}]";
-        }).ToList());
-        Assert.Equal("14 10:30 10:30 AM [10,11,12,13,14,15,16,17,18,19,20] [30,45]", slots[0]);
-        Assert.Equal("14 07:15 07:15 AM [07,08,09,10,11,12,13,14,15,16,17,18,19,20] [15,30,45]", slots[1]);
-        Assert.Equal("15 07:15 07:15 AM [07,08,09,10,11,12,13,14,15,16,17,18,19,20] [15,30,45]", slots[2]);
+        }
+        var slots = await Phone.OnMain(() => new[] { "14/12/2026 10:07", "14/12/2026 5:50", "14/12/2026 20:40", "14/12/2026 19:45", "14/12/2026 10:40" }.Select(Slots).ToList());
+        Assert.Equal("14 10:30 10:30 AM [10,11,12,13,14,15,16,17,18,19] [30,45]", slots[0]);
+        Assert.Equal("14 07:15 07:15 AM [07,08,09,10,11,12,13,14,15,16,17,18,19] [15,30,45]", slots[1]);
+        Assert.Equal("15 07:15 07:15 AM [07,08,09,10,11,12,13,14,15,16,17,18,19] [15,30,45]", slots[2]);
+        // The lead time takes 19:45 to closing time: the next day.
+        Assert.Equal("15 07:15 07:15 AM [07,08,09,10,11,12,13,14,15,16,17,18,19] [15,30,45]", slots[3]);
+        Assert.Equal("14 11:00 11:00 AM [11,12,13,14,15,16,17,18,19] [00,15,30,45]", slots[4]);
+
+        // A break from 9:00 to 10:00 is left out of today's hours, and no default pickup lands in it.
+        await Phone.OnMain(() => (Settings.ExcludeTradingTimeFrom, Settings.ExcludeTradingTimeTo) = ("9:00", "10:00"));
+        try
+        {
+            Assert.Equal(["14 07:45 07:45 AM [07,08,10,11,12,13,14,15,16,17,18,19] [45]", "14 10:15 10:00 AM [10,11,12,13,14,15,16,17,18,19] [00,15,30,45]"],
+                await Phone.OnMain(() => new[] { "14/12/2026 7:30", "14/12/2026 8:40" }.Select(Slots).ToList()));
+        }
+        finally
+        {
+            await Phone.OnMain(() => (Settings.ExcludeTradingTimeFrom, Settings.ExcludeTradingTimeTo) = ("", ""));
+        }
     }
 
     [Fact]
