@@ -27,6 +27,7 @@ namespace talreZa.Commerce.App.ViewModels
         bool _isDisplayCatalogList;
         bool _catalogLoaded;
         int _catalogOpacity;
+        ObservableCollection<CategoryViewModel> _categories;
 
         Command<ItemTappedEventArgs> _tapCommand;
         Command<SfListView> _loadedCommand;
@@ -62,7 +63,11 @@ namespace talreZa.Commerce.App.ViewModels
             set { SetProperty(ref _catalogOpacity, value); }
         }
 
-        public ObservableCollection<CategoryViewModel> Categories { get; set; }
+        public ObservableCollection<CategoryViewModel> Categories
+        {
+            get { return _categories; }
+            set { SetProperty(ref _categories, value); }
+        }
 
         public ICommand SelectItemCommand { get; set; }
 
@@ -101,7 +106,8 @@ namespace talreZa.Commerce.App.ViewModels
         /// </summary>
         public async Task LoadCatalog()
         {
-            IsBusy = true;
+            // Busy only while an open store's catalogue is loaded; nothing loads while it is closed.
+            IsBusy = !Settings.StoreClosed;
             IsLoading = true;
             IsDisplayCatalogList = false;
             IsCatalogHasNoItem = Settings.StoreClosed;

@@ -320,7 +320,7 @@ namespace talreZa.Commerce.App.ViewModels
 
                 HTMLContent = "<html><head><meta name=\"viewport\" content=\"initial-scale=1.0\" /></head><body>" +
                                     "<div style=\"padding:5px !important;\">" +
-                                    talreZa.Commerce.App.Models.Settings.PaymentSucceedMessage +
+                                    message +
                                     "</div></body></html>";
 
                 HtmlEnable = true;
@@ -349,7 +349,10 @@ namespace talreZa.Commerce.App.ViewModels
                     this.ShoppingCartViewModel.Active = false;
 
                     TopHeaderText = "Item Total";
-                    decimal itemTotal = this.ShoppingCartViewModel.CartItems.Sum(x => x.ItemTotal);
+                    // The changed item's own total, counted as the product view counts it; the
+                    // cart's other lines are no part of it.
+                    var selected = this.ProductOrderViewModel.SelectedItem;
+                    decimal itemTotal = selected == null ? 0 : selected.Quantity * (selected.Price + selected.SelectedCondiment.Sum(x => x.Price));
                     LowerHeaderText = "$" + itemTotal.ToString("###,##0.00");
                     // This flag makes LoadShoppingCartViewState build a fresh cart view the next
                     // time the cart is shown.
@@ -433,7 +436,7 @@ namespace talreZa.Commerce.App.ViewModels
 
                 HTMLContent = "<html><head><meta name=\"viewport\" content=\"initial-scale=1.0\" /></head><body>" +
                                     "<div style=\"padding:5px !important;\">" +
-                                    talreZa.Commerce.App.Models.Settings.PaymentFailedMessage +
+                                    message +
                                     "</div></body></html>";
 
                 HtmlEnable = true;
@@ -861,9 +864,9 @@ namespace talreZa.Commerce.App.ViewModels
                 CustomerId = customerId;
             }
             ShoppingCart cart = await _shoppingCartService.GetShoppingCart(CustomerId);
-            // When the service returns no items, the current CartItems collection and the totals
-            // are left as they were.
-            if (cart.ShoppingCartItems != null && cart.ShoppingCartItems.Count > 0)
+            // When the service returns no cart or no items, the current CartItems collection and
+            // the totals are left as they were.
+            if (cart != null && cart.ShoppingCartItems != null && cart.ShoppingCartItems.Count > 0)
             {
                 this.ShoppingCartViewModel.CartItems = new ObservableCollection<CartItemModel>();
 
@@ -1019,9 +1022,9 @@ namespace talreZa.Commerce.App.ViewModels
                         {
                             prodQuantity = item.Quantity;
                         }
-                        // When updating a cart line, selection comes from the passed item rather
-                        // than from the id match.
-                        isSelected = item.Selected;
+                        // When updating a cart line, the SKU matching its id is selected only while
+                        // the passed item is.
+                        isSelected = isSelected && item.Selected;
                     }
 
                     Item itemModel = new Item()
@@ -1038,8 +1041,7 @@ namespace talreZa.Commerce.App.ViewModels
 
                     if (itemModel.Selected)
                     {
-                        // When several SKUs end up selected, itemTotal accumulates all of them,
-                        // and SelectedItem is the last one in price order.
+                        // Only the SKU matching the id is selected, so this runs at most once.
                         itemTotal += (itemModel.Price * prodQuantity);
                         this.ProductOrderViewModel.SelectedItem = itemModel;
                         this.ProductOrderViewModel.SelectedProductImageUrl = itemModel.ImageUrl;
@@ -1240,8 +1242,8 @@ namespace talreZa.Commerce.App.ViewModels
                             return;
                         }
 
-                        await AddToCart();
-                        await LoadShoppingCartViewState();
+                        if (await AddToCart())
+                            await LoadShoppingCartViewState();
                     }
 
 
@@ -1301,14 +1303,16 @@ namespace talreZa.Commerce.App.ViewModels
                         {
                             if (Order != null)
                             {
-                                DataResult<bool> checkoutResult = await _shoppingCartService.ProceedIncompleteOrder(Order.OrderGuid, this.CheckoutViewModel.ShippingOption, CustomerId);
+                                // No answer is taken as an empty one, which the checks below report.
+                                DataResult<bool> checkoutResult = await _shoppingCartService.ProceedIncompleteOrder(Order.OrderGuid, this.CheckoutViewModel.ShippingOption, CustomerId) ?? new DataResult<bool>();
                                 if (checkoutResult != null)
                                 {
                                     if (checkoutResult.Data != null)
                                     {
 
                                         // The service reports success as a single true value in
-                                        // Data. Anything else leaves the view on checkout.
+                                        // Data. Anything else leaves the view on checkout, with the
+                                        // loading ended and the person told.
                                         if (checkoutResult.Data.Count > 0 && checkoutResult.Data[0])
                                         {
                                             this.PaymentViewModel.OrderGuid = Order.OrderGuid;
@@ -1330,6 +1334,11 @@ namespace talreZa.Commerce.App.ViewModels
                                             // back out of payment sets it to 80 again.
                                             HeaderHeight = 0;
                                             await SetViewState(OrderViewState.PaymentView);
+                                        }
+                                        else
+                                        {
+                                            IsLoading = false;
+                                            await Application.Current.MainPage.DisplayAlert("Proceed Order", "Cannot proceed with the order. Please try again later.", "OK");
                                         }
                                     }
                                     else
@@ -1366,7 +1375,7 @@ namespace talreZa.Commerce.App.ViewModels
                             }
                         }
 
-                        DataResult<Order> proceedResult = await _shoppingCartService.ProceedOrder(CustomerId, this.CheckoutViewModel.ShippingOption, this.CheckoutViewModel.RecurringOrder);
+                        DataResult<Order> proceedResult = await _shoppingCartService.ProceedOrder(CustomerId, this.CheckoutViewModel.ShippingOption, this.CheckoutViewModel.RecurringOrder) ?? new DataResult<Order>();
 
                         if (proceedResult != null)
                         {
@@ -1388,6 +1397,11 @@ namespace talreZa.Commerce.App.ViewModels
                                     NonPaymentStage = false;
                                     HeaderHeight = 0;
                                     await SetViewState(OrderViewState.PaymentView);
+                                }
+                                else
+                                {
+                                    IsLoading = false;
+                                    await Application.Current.MainPage.DisplayAlert("Placing Order", "Cannot place the order. Please try again later.", "OK");
                                 }
                             }
                             else
@@ -1680,9 +1694,11 @@ namespace talreZa.Commerce.App.ViewModels
             });
         }
 
-        async Task AddToCart()
+        async Task<bool> AddToCart()
         {
             IsLoading = true;
+            // Set once the service has taken the item; the cart is shown only then.
+            var added = false;
             try
             {
                 // An existing cart row for the same product counts as a match only when its
@@ -1713,8 +1729,8 @@ namespace talreZa.Commerce.App.ViewModels
                     }
                 }
 
-                // When a matching row exists, no request is sent to the service.
-                if (existingItem == null)
+                // The request is sent whether or not a matching row exists, so the quantity added
+                // reaches the service either way.
                 {
                     CartItemModel cartItemModel = new CartItemModel()
                     {
@@ -1798,15 +1814,23 @@ namespace talreZa.Commerce.App.ViewModels
                         {
                             // After a successful add, the cart is fetched again so that CartItems,
                             // totals and the badge reflect the server state.
+                            added = true;
                             await LoadShoppingCart();
                         }
+                    }
+                    else
+                    {
+                        await Application.Current.MainPage.DisplayAlert("Add to Cart", "Cannot add the item to the cart. Please try again later.", "OK");
                     }
                 }
             }
             catch (Exception ex)
-            { }
+            {
+                await Application.Current.MainPage.DisplayAlert("Add to Cart", "Cannot add the item to the cart. Error: " + ex.Message, "OK");
+            }
 
             IsLoading = false;
+            return added;
         }
 
         //
@@ -1904,7 +1928,7 @@ namespace talreZa.Commerce.App.ViewModels
                         }
                     }
                 }
-                else if (orderPage != null)
+                else if (orderPage != null && !updateHomePage)
                 {
                     ((OrderViewModel)orderPage.BindingContext).HasShoppingCart = false;
                     ((OrderViewModel)orderPage.BindingContext).Cart = null;

@@ -674,6 +674,11 @@ namespace talreZa.Commerce.App.ViewModels
                     {
                         SelectedItemIndex--;
                     }
+                    else
+                    {
+                        // With no variant selected yet (-1), the first one is taken.
+                        SelectedItemIndex = 0;
+                    }
                 }
 
                 // All variants are cleared before one is marked, keeping exactly one item
@@ -727,6 +732,11 @@ namespace talreZa.Commerce.App.ViewModels
                 {
                     SelectedItemIndex -= 1;
                 }
+                else
+                {
+                    // With no variant selected yet (-1), the first one is taken.
+                    SelectedItemIndex = 0;
+                }
             }
 
             foreach (var item in Items)
@@ -769,6 +779,7 @@ namespace talreZa.Commerce.App.ViewModels
                     {
                         var condimentViewModel = new CondimentGroupViewModel
                         {
+                            UID = condiment.UID,
                             CondimentGroupID = condimentGroup.CondimentGroupID,
                             IsMultiple = condimentGroup.IsMultipleOption,
                             Description = condimentGroup.Description,

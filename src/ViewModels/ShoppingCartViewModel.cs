@@ -260,8 +260,10 @@ public class ShoppingCartViewModel : BaseViewModel
         ReloadCart = false;
 
         // The item is removed from the cart before the edit page receives it, so the edited item
-        // replaces it when added again.
+        // replaces it when added again. A line still in the cart was not removed (the alert said
+        // so), and is not opened, which would add it a second time.
         await ExecuteDeleteItemCommand(cartItem.ID.ToString());
+        if (CartItems.Any(x => x.ID == cartItem.ID)) return;
 
         MessagingCenter.Send<ShoppingCartViewModel, Item>(this, "UpdateCartItem", item);
     }
@@ -352,10 +354,10 @@ public class ShoppingCartViewModel : BaseViewModel
 
                             });
                         }
-                        // A row is skipped when the same product already has a condiment with this
-                        // name, compared case-insensitively and trimmed, so repeated loads do not
-                        // duplicate rows.
-                        if (!CartItems.Any(x => x.ProductId == cartItem.ProductId && x.CondimentName.ToLower().Trim() == cond.Description.ToLower().Trim()))
+                        // A row is skipped when the same cart line already has a condiment with
+                        // this name, compared case-insensitively and trimmed, so repeated loads do
+                        // not duplicate rows.
+                        if (!CartItems.Any(x => x.ID == cartItem.ID && x.ProductId == cartItem.ProductId && x.CondimentName.ToLower().Trim() == cond.Description.ToLower().Trim()))
                         {
                             CartItems.Add(perCondiment);
                         }
@@ -364,9 +366,9 @@ public class ShoppingCartViewModel : BaseViewModel
                
                 else
                 {
-                    // Items without condiments are deduplicated by ProductId only, so a second
-                    // cart line for the same product is not added.
-                    if (!CartItems.Any(x => x.ProductId == cartItem.ProductId))
+                    // Items without condiments are deduplicated by their cart line's ID, so a
+                    // second cart line for the same product is added too.
+                    if (!CartItems.Any(x => x.ID == cartItem.ID))
                     {
                         CartItems.Add(new CartItemModel
                         {

@@ -46,6 +46,9 @@ public class OrderTests(Phone phone)
         await OpenOrderTab();
         var rows = await Phone.OnMain(() => Order.CatalogViewModel.Categories.Select(c => $"{c.CategoryName}: {c.ProductName} {c.Price}").ToList());
         Assert.Equal(["Coffee: Flat White $4.50", "Coffee: Long Black $4.00", "Breakfast: Eggs on Toast $12.00", "Breakfast: Banana Bread $6.00", "Cold Drinks: Orange Juice $5.00"], rows);
+        var view = await Phone.OnMain(() => new CatalogView { BindingContext = new CatalogViewModel() });
+        await await Phone.OnMain(() => ((CatalogViewModel)view.BindingContext).LoadCatalog());
+        Assert.Same(((CatalogViewModel)view.BindingContext).Categories, view.GetVisualTreeDescendants().OfType<SfListView>().First().ItemsSource);
 
         await OpenProduct("Long Black");
         Assert.Equal(["Long Black Regular $4.00", "Long Black Large $5.00"], Order.ProductOrderViewModel.Items.Select(i => $"{i.Description} {i.PriceCaption}"));
@@ -70,6 +73,19 @@ public class OrderTests(Phone phone)
     [Fact]
     public async Task ProductOptionsAndQuantitySetTheItemTotalAndAddToCartFillsTheServersCart()
     {
+        // The arrow buttons step back from no size chosen to the first; a tapped option keeps its UID.
+        var picked = await Phone.OnMain(() =>
+        {
+            var model = new ProductOrderViewModel();
+            model.Items.AddRange(new[] { "Regular", "Large" }.Select(size => new Item { Id = size, Description = size, CondimentGroups = [new CondimentGroup
+                { CondimentGroupID = 1, Description = "Milk", Condiments = [new CondimentItem { CondimentID = "12", Description = "Skim", UID = "M-12" }] }] }));
+            model.OnListViewLoaded(new SfListView { ItemsSource = model.Items });
+            model.ScrollPreviousItem.Execute(null);
+            model.CondimentTapCommand.Execute(new Syncfusion.Maui.ListView.ItemTappedEventArgs { DataItem = model.CondimentGroups[0] });
+            return $"{model.SelectedItem.Description} {model.SelectedItem.SelectedCondiment[0].UID}";
+        });
+        Assert.Equal("Regular M-12", picked);
+
         await LogIn();
         await OpenOrderTab();
         await OpenProduct("Flat White");
@@ -83,6 +99,14 @@ public class OrderTests(Phone phone)
         await Tap<ProductView>(1, o => ((CondimentGroupViewModel)o).CondimentDescription == "Extra shot");
         await Phone.OnMain(() => Order.ProductOrderViewModel.Quantity = 2);
         await Phone.Until(() => Order.LowerHeaderText == "$13.60", "item total");
+        // With the store's server out of reach the item is not added: the person stays on it.
+        await Offline(async () =>
+        {
+            await Press("NextButton");
+            await Phone.Until(() => !Order.IsLoading, "add refused");
+            await Task.Delay(1000);
+        });
+        Assert.True(Order.ProductOrderViewModel.Active && !Order.ShoppingCartViewModel.Active);
         await Press("NextButton");
         await Phone.Until(() => Order.ShoppingCartViewModel.Active, "cart");
 
@@ -91,6 +115,11 @@ public class OrderTests(Phone phone)
         await Press("PrevButton");
         await Phone.Until(() => Order.CatalogViewModel.Active && Order.DisplayBadgeCatalog, "cart badge");
         Assert.Equal("1 $13.60", $"{Order.CatalogBadgeText} {Order.OrderTotalText}");
+
+        // The same product with the same options once more reaches the server too.
+        await AddToCart("Banana Bread");
+        await AddToCart("Banana Bread");
+        await Phone.Until(() => Order.LowerHeaderText == "$25.60", "two breads");
         await LogOut();
     }
 
@@ -130,6 +159,23 @@ public class OrderTests(Phone phone)
         await Phone.OnMain(() => Order.ShoppingCartViewModel.DeleteItemCommand.Execute(Order.ShoppingCartViewModel.CartItems[0].ID.ToString()));
         await Phone.Until(() => Order.LowerHeaderText == "$0.00" && Order.ShoppingCartViewModel.CartPreviewText == "There are no products in your cart.", "empty cart");
         Assert.Empty((await Api("GetShoppingCart"))["Data"][0]["ShoppingCartItems"].AsArray());
+
+        // A line the server cannot remove is not opened for a change (it would be added twice), and the
+        // cart read again on resume keeps it; with the server back the line opens on its own size.
+        await Post("AddToCart", new { productId = "102", qty = 1, customerId = int.Parse(Settings.UserId), condiments = new[] { new { CondimentID = "12" } } });
+        await Phone.OnMain(() => Order.LoadOrderCommand.Execute(null));
+        await Phone.Until(() => Order.ShoppingCartViewModel.Active && Order.LowerHeaderText == "$5.50", "cart");
+        await Offline(async () =>
+        {
+            await Tap<ShoppingCartView>(0, o => ((CartItemModel)o).Description == "Flat White Large");
+            await Phone.Until(() => !Order.ShoppingCartViewModel.IsLoading, "removal refused");
+            await Task.Delay(1000);
+            Assert.True(Order.ShoppingCartViewModel.Active && Order.OrderViewState == OrderViewState.CartView);
+            await await Phone.OnMain(() => Order.ReloadOrderPage(OrderViewState.CartView));
+        });
+        await Tap<ShoppingCartView>(0, o => ((CartItemModel)o).Description == "Flat White Large");
+        await Phone.Until(() => Order.NextCommandText == "Update" && !Order.IsLoading, "update");
+        Assert.Equal("Flat White Large 1", $"{Order.ProductOrderViewModel.SelectedItem.Description} {Order.ProductOrderViewModel.Items.Count(i => i.Selected)}");
         await LogOut();
     }
 
@@ -141,11 +187,12 @@ public class OrderTests(Phone phone)
         await Post("AddToCart", new { productId = "101", qty = 2, customerId = customer, condiments = new[] { new { CondimentID = "12" } } });
         await Post("AddToCart", new { productId = "101", qty = 1, customerId = customer, condiments = new[] { new { CondimentID = "13" } } });
         await Post("AddToCart", new { productId = "301", qty = 1, customerId = customer, condiments = Array.Empty<object>() });
+        await Post("AddToCart", new { productId = "301", qty = 1, customerId = customer, condiments = Array.Empty<object>() });
         await OpenOrderTab();
         await Phone.OnMain(() => Order.LoadOrderCommand.Execute(null));
-        await Phone.Until(() => Order.ShoppingCartViewModel.Active && Order.LowerHeaderText == "$19.30", "cart");
+        await Phone.Until(() => Order.ShoppingCartViewModel.Active && Order.LowerHeaderText == "$24.30", "cart");
         await Checkout();
-        Assert.Equal("$19.30", Order.LowerHeaderText);
+        Assert.Equal("$24.30", Order.LowerHeaderText);
         await LogOut();
     }
 
@@ -217,6 +264,13 @@ public class OrderTests(Phone phone)
         await Phone.OnMain(() => Order.LoadOrderCommand.Execute(null));
         await Phone.Until(() => Order.OrderViewState == OrderViewState.CheckoutViewOnPendingOrder && !Order.IsLoading, "pending order");
         Assert.Equal("Cancel Payment $6.00", $"{Order.PrevCommandText} {Order.NextCommandText} {Order.LowerHeaderText}");
+        // With the store's server out of reach, Payment ends its loading and stays on checkout.
+        await Offline(async () =>
+        {
+            await Press("NextButton");
+            await Phone.Until(() => !Order.IsLoading && !Order.IsBusy, "payment refused");
+        });
+        Assert.True(Order.CheckoutViewModel.Active);
 
         await Press("PrevButton");
         Assert.Equal("Cancel Order", Order.TitleWarning);
@@ -466,6 +520,21 @@ public class OrderTests(Phone phone)
     {
         using var http = new HttpClient { BaseAddress = new Uri(phone.Server.Urls.First() + "/Plugins/Xpress/") };
         return JsonNode.Parse(await http.GetStringAsync($"{call}?customerId={Settings.UserId}"));
+    }
+
+    /// <summary>The steps run while the store's server cannot be reached: the phone's saved address points nowhere.</summary>
+    private static async Task Offline(Func<Task> steps)
+    {
+        var address = await Phone.OnMain(() => Settings.BaseAPIServiceUrl);
+        await Phone.OnMain(() => Settings.BaseAPIServiceUrl = "http://127.0.0.1:9");
+        try
+        {
+            await steps();
+        }
+        finally
+        {
+            await Phone.OnMain(() => Settings.BaseAPIServiceUrl = address);
+        }
     }
 
     private async Task<JsonNode> Post(string call, object body)
