@@ -46,6 +46,9 @@ public class OrderTests(Phone phone)
         await OpenOrderTab();
         var rows = await Phone.OnMain(() => Order.CatalogViewModel.Categories.Select(c => $"{c.CategoryName}: {c.ProductName} {c.Price}").ToList());
         Assert.Equal(["Coffee: Flat White $4.50", "Coffee: Long Black $4.00", "Breakfast: Eggs on Toast $12.00", "Breakfast: Banana Bread $6.00", "Cold Drinks: Orange Juice $5.00"], rows);
+        var view = await Phone.OnMain(() => new CatalogView { BindingContext = new CatalogViewModel() });
+        await await Phone.OnMain(() => ((CatalogViewModel)view.BindingContext).LoadCatalog());
+        Assert.Same(((CatalogViewModel)view.BindingContext).Categories, view.GetVisualTreeDescendants().OfType<SfListView>().First().ItemsSource);
 
         await OpenProduct("Long Black");
         Assert.Equal(["Long Black Regular $4.00", "Long Black Large $5.00"], Order.ProductOrderViewModel.Items.Select(i => $"{i.Description} {i.PriceCaption}"));
@@ -70,6 +73,19 @@ public class OrderTests(Phone phone)
     [Fact]
     public async Task ProductOptionsAndQuantitySetTheItemTotalAndAddToCartFillsTheServersCart()
     {
+        // The arrow buttons step back from no size chosen to the first; a tapped option keeps its UID.
+        var picked = await Phone.OnMain(() =>
+        {
+            var model = new ProductOrderViewModel();
+            model.Items.AddRange(new[] { "Regular", "Large" }.Select(size => new Item { Id = size, Description = size, CondimentGroups = [new CondimentGroup
+                { CondimentGroupID = 1, Description = "Milk", Condiments = [new CondimentItem { CondimentID = "12", Description = "Skim", UID = "M-12" }] }] }));
+            model.OnListViewLoaded(new SfListView { ItemsSource = model.Items });
+            model.ScrollPreviousItem.Execute(null);
+            model.CondimentTapCommand.Execute(new Syncfusion.Maui.ListView.ItemTappedEventArgs { DataItem = model.CondimentGroups[0] });
+            return $"{model.SelectedItem.Description} {model.SelectedItem.SelectedCondiment[0].UID}";
+        });
+        Assert.Equal("Regular M-12", picked);
+
         await LogIn();
         await OpenOrderTab();
         await OpenProduct("Flat White");
@@ -83,6 +99,14 @@ public class OrderTests(Phone phone)
         await Tap<ProductView>(1, o => ((CondimentGroupViewModel)o).CondimentDescription == "Extra shot");
         await Phone.OnMain(() => Order.ProductOrderViewModel.Quantity = 2);
         await Phone.Until(() => Order.LowerHeaderText == "$13.60", "item total");
+        // With the store's server out of reach the item is not added: the person stays on it.
+        await Offline(async () =>
+        {
+            await Press("NextButton");
+            await Phone.Until(() => !Order.IsLoading, "add refused");
+            await Task.Delay(1000);
+        });
+        Assert.True(Order.ProductOrderViewModel.Active && !Order.ShoppingCartViewModel.Active);
         await Press("NextButton");
         await Phone.Until(() => Order.ShoppingCartViewModel.Active, "cart");
 
@@ -91,6 +115,11 @@ public class OrderTests(Phone phone)
         await Press("PrevButton");
         await Phone.Until(() => Order.CatalogViewModel.Active && Order.DisplayBadgeCatalog, "cart badge");
         Assert.Equal("1 $13.60", $"{Order.CatalogBadgeText} {Order.OrderTotalText}");
+
+        // The same product with the same options once more reaches the server too.
+        await AddToCart("Banana Bread");
+        await AddToCart("Banana Bread");
+        await Phone.Until(() => Order.LowerHeaderText == "$25.60", "two breads");
         await LogOut();
     }
 
@@ -130,6 +159,23 @@ public class OrderTests(Phone phone)
         await Phone.OnMain(() => Order.ShoppingCartViewModel.DeleteItemCommand.Execute(Order.ShoppingCartViewModel.CartItems[0].ID.ToString()));
         await Phone.Until(() => Order.LowerHeaderText == "$0.00" && Order.ShoppingCartViewModel.CartPreviewText == "There are no products in your cart.", "empty cart");
         Assert.Empty((await Api("GetShoppingCart"))["Data"][0]["ShoppingCartItems"].AsArray());
+
+        // A line the server cannot remove is not opened for a change (it would be added twice), and the
+        // cart read again on resume keeps it; with the server back the line opens on its own size.
+        await Post("AddToCart", new { productId = "102", qty = 1, customerId = int.Parse(Settings.UserId), condiments = new[] { new { CondimentID = "12" } } });
+        await Phone.OnMain(() => Order.LoadOrderCommand.Execute(null));
+        await Phone.Until(() => Order.ShoppingCartViewModel.Active && Order.LowerHeaderText == "$5.50", "cart");
+        await Offline(async () =>
+        {
+            await Tap<ShoppingCartView>(0, o => ((CartItemModel)o).Description == "Flat White Large");
+            await Phone.Until(() => !Order.ShoppingCartViewModel.IsLoading, "removal refused");
+            await Task.Delay(1000);
+            Assert.True(Order.ShoppingCartViewModel.Active && Order.OrderViewState == OrderViewState.CartView);
+            await await Phone.OnMain(() => Order.ReloadOrderPage(OrderViewState.CartView));
+        });
+        await Tap<ShoppingCartView>(0, o => ((CartItemModel)o).Description == "Flat White Large");
+        await Phone.Until(() => Order.NextCommandText == "Update" && !Order.IsLoading, "update");
+        Assert.Equal("Flat White Large 1", $"{Order.ProductOrderViewModel.SelectedItem.Description} {Order.ProductOrderViewModel.Items.Count(i => i.Selected)}");
         await LogOut();
     }
 
@@ -141,11 +187,12 @@ public class OrderTests(Phone phone)
         await Post("AddToCart", new { productId = "101", qty = 2, customerId = customer, condiments = new[] { new { CondimentID = "12" } } });
         await Post("AddToCart", new { productId = "101", qty = 1, customerId = customer, condiments = new[] { new { CondimentID = "13" } } });
         await Post("AddToCart", new { productId = "301", qty = 1, customerId = customer, condiments = Array.Empty<object>() });
+        await Post("AddToCart", new { productId = "301", qty = 1, customerId = customer, condiments = Array.Empty<object>() });
         await OpenOrderTab();
         await Phone.OnMain(() => Order.LoadOrderCommand.Execute(null));
-        await Phone.Until(() => Order.ShoppingCartViewModel.Active && Order.LowerHeaderText == "$19.30", "cart");
+        await Phone.Until(() => Order.ShoppingCartViewModel.Active && Order.LowerHeaderText == "$24.30", "cart");
         await Checkout();
-        Assert.Equal("$19.30", Order.LowerHeaderText);
+        Assert.Equal("$24.30", Order.LowerHeaderText);
         await LogOut();
     }
 
@@ -217,6 +264,13 @@ public class OrderTests(Phone phone)
         await Phone.OnMain(() => Order.LoadOrderCommand.Execute(null));
         await Phone.Until(() => Order.OrderViewState == OrderViewState.CheckoutViewOnPendingOrder && !Order.IsLoading, "pending order");
         Assert.Equal("Cancel Payment $6.00", $"{Order.PrevCommandText} {Order.NextCommandText} {Order.LowerHeaderText}");
+        // With the store's server out of reach, Payment ends its loading and stays on checkout.
+        await Offline(async () =>
+        {
+            await Press("NextButton");
+            await Phone.Until(() => !Order.IsLoading && !Order.IsBusy, "payment refused");
+        });
+        Assert.True(Order.CheckoutViewModel.Active);
 
         await Press("PrevButton");
         Assert.Equal("Cancel Order", Order.TitleWarning);
@@ -252,17 +306,34 @@ public class OrderTests(Phone phone)
     [Fact]
     public async Task PickupSlotsFollowTradingHoursIncrementAndLeadTime()
     {
-        // Store: 7:00-20:00, 15-minute increments, 15 minutes' lead time (the stand-in's seed).
-        var slots = await Phone.OnMain(() => new[] { "14/12/2026 10:07", "14/12/2026 5:50", "14/12/2026 20:40" }.Select(now =>
+        // Store: 7:00-20:00 (the last slot before closing), 15-minute increments, 15 minutes' lead time (the stand-in's seed).
+        await Phone.Until(() => Settings.PickupTimeIncrement > 0, "store settings");
+        string Slots(string now)
         {
             var model = new CheckoutViewModel { ShippingOption = new ShippingOption { ServerCurrentTime = now, StoreOpenDays = new StoreOpenDays { Monday = true, Tuesday = true } } };
             model.SetPickup().Wait();
             model.SetPickupTime().Wait();
             return $"{model.ShippingOption.PickupDate:dd HH:mm} {model.SelectedTimeString} [{string.Join(",", model.InitialAvailableHours)}] [{string.Join(",", model.InitialAvailableMinute)}]";
-        }).ToList());
-        Assert.Equal("14 10:30 10:30 AM [10,11,12,13,14,15,16,17,18,19,20] [30,45]", slots[0]);
-        Assert.Equal("14 07:15 07:15 AM [07,08,09,10,11,12,13,14,15,16,17,18,19,20] [15,30,45]", slots[1]);
-        Assert.Equal("15 07:15 07:15 AM [07,08,09,10,11,12,13,14,15,16,17,18,19,20] [15,30,45]", slots[2]);
+        }
+        var slots = await Phone.OnMain(() => new[] { "14/12/2026 10:07", "14/12/2026 5:50", "14/12/2026 20:40", "14/12/2026 19:45", "14/12/2026 10:40" }.Select(Slots).ToList());
+        Assert.Equal("14 10:30 10:30 AM [10,11,12,13,14,15,16,17,18,19] [30,45]", slots[0]);
+        Assert.Equal("14 07:15 07:15 AM [07,08,09,10,11,12,13,14,15,16,17,18,19] [15,30,45]", slots[1]);
+        Assert.Equal("15 07:15 07:15 AM [07,08,09,10,11,12,13,14,15,16,17,18,19] [15,30,45]", slots[2]);
+        // The lead time takes 19:45 to closing time: the next day.
+        Assert.Equal("15 07:15 07:15 AM [07,08,09,10,11,12,13,14,15,16,17,18,19] [15,30,45]", slots[3]);
+        Assert.Equal("14 11:00 11:00 AM [11,12,13,14,15,16,17,18,19] [00,15,30,45]", slots[4]);
+
+        // A break from 9:00 to 10:00 is left out of today's hours, and no default pickup lands in it.
+        await Phone.OnMain(() => (Settings.ExcludeTradingTimeFrom, Settings.ExcludeTradingTimeTo) = ("9:00", "10:00"));
+        try
+        {
+            Assert.Equal(["14 07:45 07:45 AM [07,08,10,11,12,13,14,15,16,17,18,19] [45]", "14 10:15 10:00 AM [10,11,12,13,14,15,16,17,18,19] [00,15,30,45]"],
+                await Phone.OnMain(() => new[] { "14/12/2026 7:30", "14/12/2026 8:40" }.Select(Slots).ToList()));
+        }
+        finally
+        {
+            await Phone.OnMain(() => (Settings.ExcludeTradingTimeFrom, Settings.ExcludeTradingTimeTo) = ("", ""));
+        }
     }
 
     [Fact]
@@ -449,6 +520,21 @@ public class OrderTests(Phone phone)
     {
         using var http = new HttpClient { BaseAddress = new Uri(phone.Server.Urls.First() + "/Plugins/Xpress/") };
         return JsonNode.Parse(await http.GetStringAsync($"{call}?customerId={Settings.UserId}"));
+    }
+
+    /// <summary>The steps run while the store's server cannot be reached: the phone's saved address points nowhere.</summary>
+    private static async Task Offline(Func<Task> steps)
+    {
+        var address = await Phone.OnMain(() => Settings.BaseAPIServiceUrl);
+        await Phone.OnMain(() => Settings.BaseAPIServiceUrl = "http://127.0.0.1:9");
+        try
+        {
+            await steps();
+        }
+        finally
+        {
+            await Phone.OnMain(() => Settings.BaseAPIServiceUrl = address);
+        }
     }
 
     private async Task<JsonNode> Post(string call, object body)
