@@ -28,10 +28,10 @@ namespace talreZa.Commerce.App
 
     public class MainActivity : MauiAppCompatActivity
     {
-        private string[] reqestPermission = { Manifest.Permission.PostNotifications };
+        private string[] permissionsToRequest = { Manifest.Permission.PostNotifications };
         public static string CHANNEL_ID = "talreza-notification";
         public static int NOTIFICATION_ID = 0;
-        public static int REQUEST_P0STNOTIFICATIONS = 10023;
+        public static int REQUEST_POST_NOTIFICATIONS = 10023;
         public static string POST_NOTIFICATIONS_PERMISSION = Manifest.Permission.PostNotifications;
 
         private static int ANDROID_BUILD_VERSION_TIRAMISU = 33;
@@ -181,11 +181,11 @@ namespace talreZa.Commerce.App
         {
             if (ActivityCompat.ShouldShowRequestPermissionRationale(this, Manifest.Permission.PostNotifications))
             {
-                ActivityCompat.RequestPermissions(this, reqestPermission, REQUEST_P0STNOTIFICATIONS);
+                ActivityCompat.RequestPermissions(this, permissionsToRequest, REQUEST_POST_NOTIFICATIONS);
             }
             else
             {
-                ActivityCompat.RequestPermissions(this, reqestPermission, REQUEST_P0STNOTIFICATIONS);
+                ActivityCompat.RequestPermissions(this, permissionsToRequest, REQUEST_POST_NOTIFICATIONS);
             }
         }
 
