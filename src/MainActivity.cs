@@ -44,14 +44,12 @@ namespace talreZa.Commerce.App
             var metrics = Resources.DisplayMetrics;
             var width = metrics.WidthPixels;
             var height = metrics.HeightPixels;
-            var w = width;
-            var h = height;
-            var realHeightInches = (h / metrics.Ydpi);
-            var realWidthInches = (w / metrics.Xdpi);
-            var d1 = Math.Pow(realWidthInches, 2);
-            var d2 = Math.Pow(realHeightInches, 2);
+            var realHeightInches = (height / metrics.Ydpi);
+            var realWidthInches = (width / metrics.Xdpi);
+            var widthSquared = Math.Pow(realWidthInches, 2);
+            var heightSquared = Math.Pow(realHeightInches, 2);
             App.ScreenSizeInInches = Math.Round(
-                                    Math.Sqrt(d1 + d2), 1,
+                                    Math.Sqrt(widthSquared + heightSquared), 1,
                                     MidpointRounding.AwayFromZero);
             if (_firebaseApp == null)
             {
