@@ -69,8 +69,8 @@ namespace talreZa.Commerce.App
 
                 }
             });
-            var appinfo = ServiceHelper.GetService<IPlatformMethods>();
-            appinfo.GetAppVersion();
+            var platformMethods = ServiceHelper.GetService<IPlatformMethods>();
+            platformMethods.GetAppVersion();
             Config.AppVersion = AppInfo.Current.VersionString;
             if (Settings.PreviousAppVersion != Config.AppVersion)
             {
@@ -165,10 +165,10 @@ namespace talreZa.Commerce.App
             }
         }
 
-        private bool CheckPermissionGranted(string Permissions)
+        private bool CheckPermissionGranted(string permission)
         {
-            var PostNotificationsGranted = ContextCompat.CheckSelfPermission(this, Permissions);
-            if (PostNotificationsGranted != Android.Content.PM.Permission.Granted)
+            var permissionState = ContextCompat.CheckSelfPermission(this, permission);
+            if (permissionState != Android.Content.PM.Permission.Granted)
             {
                 return false;
             }
