@@ -208,13 +208,13 @@ public partial class App : Application
 
     private async Task InitializeSettings()
     {
-        var storageService = ServiceHelper.GetService<ISettingsService>();
+        var settingService = ServiceHelper.GetService<ISettingsService>();
 
-        if (storageService != null)
+        if (settingService != null)
         {
             if (Connectivity.NetworkAccess == NetworkAccess.Internet)
             {
-                await storageService.InitializeSettings();
+                await settingService.InitializeSettings();
             }
         }
     }
