@@ -222,9 +222,8 @@ public partial class App : Application
     private async Task LoadTopic()
     {
         var productService = ServiceHelper.GetService<IProductService>();
-        // Named localTime but holds UTC, so GetSpecial receives a UTC time.
-        DateTime localTime = DateTime.UtcNow;
-        var special = await productService.GetSpecial(localTime);
+        DateTime utcNow = DateTime.UtcNow;
+        var special = await productService.GetSpecial(utcNow);
         if (special != null)
         {
             long newModifiedDate = 0;
