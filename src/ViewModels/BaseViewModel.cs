@@ -129,8 +129,8 @@ namespace talreZa.Commerce.App.ViewModels
             var dataService = ServiceHelper.GetService<IProductService>();
 
             // The current UTC time is sent as the reference date for the special lookup.
-            var serverDate = DateTime.UtcNow;
-            var special = await dataService.GetSpecial(serverDate);
+            var utcNow = DateTime.UtcNow;
+            var special = await dataService.GetSpecial(utcNow);
             if (special != null)
             {
                 // If either modified date does not parse, TryParse leaves it at 0. An unparsable
