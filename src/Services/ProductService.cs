@@ -18,8 +18,8 @@ namespace talreZa.Commerce.App.Services
         }
         public async Task<List<Category>> GetCategories()
         {
-            var products = await GetListFromService<Category>($"/Plugins/Xpress/GetCategories?id={Settings.DefaultCategory}&customerId={Settings.UserId}");
-            return products;
+            var categories = await GetListFromService<Category>($"/Plugins/Xpress/GetCategories?id={Settings.DefaultCategory}&customerId={Settings.UserId}");
+            return categories;
 
         }
 
