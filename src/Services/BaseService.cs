@@ -432,13 +432,13 @@ namespace talreZa.Commerce.App.Services
         /// </summary>
         protected bool ValidateError(string result)
         {
-            bool isReturn = true;
+            bool isValid = true;
             if (result.Contains("!DOCTYPE html") && result.Contains("Error"))
             {
-                isReturn = false;
+                isValid = false;
             }
 
-            return isReturn;
+            return isValid;
         }
         #endregion
     }

@@ -102,16 +102,16 @@ namespace talreZa.Commerce.App.Services
 
         public async Task<bool> ForgotPIN(UniqueUser user)
         {
-            bool isReturn = false;
+            bool success = false;
             if (user != null)
             {
                 SingleDataResult<Object> response = await PostServiceSingleResult<object, UniqueUser>("/Plugins/Loyalty/ForgotPIN", user);
                 // True only when the server explicitly reports Success; any failure or missing
                 // status gives false.
-                isReturn = response.ResultStatus != null && response.ResultStatus.StatusCode == StatusCode.Success;
+                success = response.ResultStatus != null && response.ResultStatus.StatusCode == StatusCode.Success;
             }
 
-            return isReturn;
+            return success;
         }
 
         public async Task<List<ServerTransactionModel>> GetOrderHistories(string customerId, string startDateValue, string endDateValue, string orderView)
