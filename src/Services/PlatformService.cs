@@ -58,13 +58,13 @@ namespace talreZa.Commerce.App.Services
             bool isAvailable = false;
             if(!string.IsNullOrEmpty(Settings.AndroidVersionName))
             {
-                var splitedValue = Settings.AndroidVersionName.Split('.');
-                if(splitedValue.Length == 3)
+                var versionParts = Settings.AndroidVersionName.Split('.');
+                if(versionParts.Length == 3)
                 {
                     int major = 0,minor = 0,build = 0;
-                    int.TryParse(splitedValue[0], out major);
-                    int.TryParse(splitedValue[1], out minor);
-                    int.TryParse(splitedValue[2], out build);
+                    int.TryParse(versionParts[0], out major);
+                    int.TryParse(versionParts[1], out minor);
+                    int.TryParse(versionParts[2], out build);
                     
                     int currentMajor = version.Major;
                     int currentMinor = version.Minor;
