@@ -245,9 +245,7 @@ public partial class TabbedPage : ContentPage
     public void SetTabViewItemColor()
     {
         var imageColorDefault = Application.Current.Resources.MergedDictionaries.FirstOrDefault()["TabIconImageDefault"] as Color;
-        ;
         var captionColorDefault = Application.Current.Resources.MergedDictionaries.FirstOrDefault()["TabIconCaptionDefault"] as Color;
-        ;
         // Reset tab view caption colors
         foreach (var item in navTab.Items)
         {
