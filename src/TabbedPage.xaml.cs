@@ -503,10 +503,10 @@ public partial class TabbedPage : ContentPage
 
         var logo = new Image
         {
-            Source = (ImageSource)((Microsoft.Maui.Controls.Xaml.IMarkupExtension)new ImageResourceExtension
+            Source = (ImageSource)new ImageResourceExtension
             {
                 Source = "talreZa.Commerce.App.Resources.Images.logo.png"
-            }).ProvideValue(new Microsoft.Maui.Controls.Xaml.Internals.XamlServiceProvider()),
+            }.ProvideValue(new Microsoft.Maui.Controls.Xaml.Internals.XamlServiceProvider()),
             Style = StaticResource<Style>("AppLogo")
         };
         Grid.SetColumn(logo, 1);
