@@ -578,9 +578,9 @@ namespace talreZa.Commerce.App.ViewModels
 				var startMinute = 0;
 				if (!string.IsNullOrEmpty(Settings.StartTradingTime))
 				{
-					var tplstartTime = ParseTime(Settings.StartTradingTime);
-					startHour = tplstartTime.Hours;
-					startMinute = tplstartTime.Minutes;
+					var startTime = ParseTime(Settings.StartTradingTime);
+					startHour = startTime.Hours;
+					startMinute = startTime.Minutes;
 				}
 
 				var endHour = 0;
@@ -599,9 +599,9 @@ namespace talreZa.Commerce.App.ViewModels
 				var excludeToMinute = 0;
 				if (!string.IsNullOrEmpty(Settings.ExcludeTradingTimeTo))
 				{
-					var tplexcludedto = ParseTime(Settings.ExcludeTradingTimeTo);
-					excludeToHour = tplexcludedto.Hours;
-					excludeToMinute = tplexcludedto.Minutes;
+					var excludeTo = ParseTime(Settings.ExcludeTradingTimeTo);
+					excludeToHour = excludeTo.Hours;
+					excludeToMinute = excludeTo.Minutes;
 				}
 
 				// Only a pickup on the server's date is limited by the current time. Later days
