@@ -2067,11 +2067,11 @@ namespace talreZa.Commerce.App.ViewModels
                         {
                             if (!String.IsNullOrEmpty(o.CondimentName) && !String.IsNullOrEmpty(o.CondimentPrice))
                             {
-                                decimal o1 = 0;
+                                decimal condimentPrice = 0;
                                 // CondimentPrice holds display text such as "$1,250.00". The '$'
                                 // is trimmed before parsing, and text that fails to parse adds 0.
-                                decimal.TryParse(o.CondimentPrice.Trim('$'), out o1);
-                                totalOthersPrice += o1;
+                                decimal.TryParse(o.CondimentPrice.Trim('$'), out condimentPrice);
+                                totalOthersPrice += condimentPrice;
                             }
                         }
                     }
@@ -2141,9 +2141,9 @@ namespace talreZa.Commerce.App.ViewModels
                                 {
                                     if (!String.IsNullOrEmpty(o.CondimentName) && !String.IsNullOrEmpty(o.CondimentPrice))
                                     {
-                                        decimal o1 = 0;
-                                        decimal.TryParse(o.CondimentPrice.Trim('$'), out o1);
-                                        totalOthersPrice += o1;
+                                        decimal condimentPrice = 0;
+                                        decimal.TryParse(o.CondimentPrice.Trim('$'), out condimentPrice);
+                                        totalOthersPrice += condimentPrice;
                                     }
                                 }
                             }
