@@ -1208,7 +1208,7 @@ namespace talreZa.Commerce.App.ViewModels
                         var cgWithoutMultipleOptions = this.ProductOrderViewModel.SelectedItem.CondimentGroups.Where(x => !x.IsMultipleOption);
                         if (cgWithoutMultipleOptions != null)
                         {
-                            string isSelectedCondimentEmpty = "";
+                            string missingGroups = "";
                             foreach (var cg in cgWithoutMultipleOptions)
                             {
                                 // Every group that is not multiple-option needs at least one
@@ -1216,21 +1216,21 @@ namespace talreZa.Commerce.App.ViewModels
                                 // added.
                                 if (!this.ProductOrderViewModel.SelectedItem.SelectedCondiment.Any(x => x.CondimentGroupId == cg.CondimentGroupID.ToString()))
                                 {
-                                    if (!String.IsNullOrEmpty(isSelectedCondimentEmpty))
-                                        isSelectedCondimentEmpty += Environment.NewLine;
+                                    if (!String.IsNullOrEmpty(missingGroups))
+                                        missingGroups += Environment.NewLine;
                                     // Missing groups are listed one per line as "- Description",
                                     // and that list becomes SubContentWarning.
-                                    isSelectedCondimentEmpty += "- " + cg.Description;
+                                    missingGroups += "- " + cg.Description;
                                 }
                             }
 
                             // An empty list means every required group has a selection.
-                            selectionAdded = String.IsNullOrEmpty(isSelectedCondimentEmpty);
+                            selectionAdded = String.IsNullOrEmpty(missingGroups);
 
                             TitleWarning = "Cannot add item to the cart";
                             WarningStyle = true; ConfirmationStyle = false;
                             ContentWarning = "Please make a selection from the following options: " + Environment.NewLine;
-                            SubContentWarning = isSelectedCondimentEmpty;
+                            SubContentWarning = missingGroups;
                             CommonLabelEnable = true;
                             HtmlEnable = false;
                         }
