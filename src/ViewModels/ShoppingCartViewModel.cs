@@ -120,18 +120,18 @@ public class ShoppingCartViewModel : BaseViewModel
             // ToList never returns null, so this is always true, even when no rows match.
             if (removedCartItems != null)
             {
-                var RemainingUserId = 0;
-                int.TryParse(Models.Settings.UserId, out RemainingUserId);
+                var userId = 0;
+                int.TryParse(Models.Settings.UserId, out userId);
                 try
                 {
-                    var result = await _shoppingService.DeleteShoppingCart(cartId, RemainingUserId);
+                    var result = await _shoppingService.DeleteShoppingCart(cartId, userId);
                     if (result != null)
                     {
                         // Every condiment row of the item is removed locally only after the
                         // service returns a non-null result.
-                        foreach (var rcart in removedCartItems)
+                        foreach (var removedItem in removedCartItems)
                         {
-                            CartItems.Remove(rcart);
+                            CartItems.Remove(removedItem);
                         }
 
                         if (CartItems.Count == 0)
