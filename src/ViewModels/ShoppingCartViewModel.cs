@@ -143,14 +143,14 @@ public class ShoppingCartViewModel : BaseViewModel
                             CartPreviewText = "Review / adjust your order & proceed to checkout";
                         }
                         /* Update the item total amount of the cart page after removing an item*/
-                        List<string> removedCartItemList = new List<string>();
+                        List<string> countedIds = new List<string>();
                         // Each item ID is counted once: condiment prices from all its rows are
                         // summed, then multiplied by quantity. For Price 5, condiments "$1.50" and
                         // "$0.50", Quantity 2: 2 * (5 + 2) = 14.
                         decimal totalAmount = 0;
                         foreach (var cartItem in CartItems)
                         {
-                            if (!removedCartItemList.Any(x => x == cartItem.ID.ToString()))
+                            if (!countedIds.Any(x => x == cartItem.ID.ToString()))
                             {
                                 decimal condimentPrice = 0;
                                 var cartItemList = CartItems.Where(x => x.ID == cartItem.ID).ToList();
@@ -170,7 +170,7 @@ public class ShoppingCartViewModel : BaseViewModel
                                 }
 
                                 totalAmount = totalAmount + ((cartItem.Quantity * (cartItem.Price + condimentPrice)));
-                                removedCartItemList.Add(cartItem.ID.ToString());
+                                countedIds.Add(cartItem.ID.ToString());
                             }
                         }
                         // The new total goes to subscribers by message because the total label is
