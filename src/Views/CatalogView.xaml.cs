@@ -26,9 +26,9 @@ public partial class CatalogView : ContentView
              catalog.DataSource.GroupDescriptors.Add(new GroupDescriptor()
              {
                  PropertyName = "CategoryName",
-                 KeySelector = (object obj1) =>
+                 KeySelector = (object record) =>
                  {
-                     var item = (obj1 as CategoryViewModel);
+                     var item = (record as CategoryViewModel);
                      return item.CategoryName;
                  }
              });

@@ -66,11 +66,11 @@ public partial class ProductView : ContentView
             condiments.DataSource.GroupDescriptors.Add(new GroupDescriptor()
             {
                 PropertyName = "CondimentGroupID",
-                KeySelector = (object obj1) =>
+                KeySelector = (object record) =>
                 {
                     // Groups are keyed by Description, so condiment groups sharing a description
                     // fall under one header.
-                    var item = (obj1 as CondimentGroupViewModel);
+                    var item = (record as CondimentGroupViewModel);
                     return item.Description;
                 }
             });

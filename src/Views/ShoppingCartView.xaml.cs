@@ -24,12 +24,12 @@ namespace talreZa.Commerce.App.Views
                 this.cart.DataSource.GroupDescriptors.Add(new Syncfusion.Maui.DataSource.GroupDescriptor()
                 {
                     PropertyName = "ID",
-                    KeySelector = (object obj1) =>
+                    KeySelector = (object record) =>
                     {
-                        var Record = obj1 as talreZa.Commerce.App.Models.CartItemModel;
+                        var cartItem = record as talreZa.Commerce.App.Models.CartItemModel;
                         // The cast yields null for any record that is not a CartItemModel, and
                         // reading ID then throws.
-                        return Record.ID;
+                        return cartItem.ID;
                     },
                 });
             }
