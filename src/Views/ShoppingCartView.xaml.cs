@@ -19,7 +19,7 @@ namespace talreZa.Commerce.App.Views
             // Guarded so a second call never adds a duplicate "ID" grouping; cart rows that share
             // an ID fall under one group header, which holds the item line while the rows list its
             // condiments.
-            if (!this.cart.DataSource.GroupDescriptors.Any(x => { return (string)x.PropertyName == "ID"; }))
+            if (!this.cart.DataSource.GroupDescriptors.Any(x => { return x.PropertyName == "ID"; }))
             {
                 this.cart.DataSource.GroupDescriptors.Add(new Syncfusion.Maui.DataSource.GroupDescriptor()
                 {
