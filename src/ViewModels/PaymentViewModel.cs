@@ -90,8 +90,7 @@ namespace talreZa.Commerce.App.ViewModels
         {
             // Subscribers to "PaymentURLNavigated" expect a bool payload, so a constant true is
             // sent.
-            bool b = true;
-            MessagingCenter.Send(this, "PaymentURLNavigated", b);
+            MessagingCenter.Send(this, "PaymentURLNavigated", true);
         }
     }
 }
