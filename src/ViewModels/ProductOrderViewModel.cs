@@ -56,7 +56,7 @@ namespace talreZa.Commerce.App.ViewModels
 
         private bool _isCondimentExist;
         private bool _useNavigationButton;
-        private bool _stopScroll;
+        private bool _startScroll;
         private bool _isProductImageVisible = true;
         private string _selectedProductImageUrl = string.Empty;
         private int _counterDraggingScroll;
@@ -214,13 +214,13 @@ namespace talreZa.Commerce.App.ViewModels
         }
 
         /// <summary>
-        /// Backed by _stopScroll, but set to true means a swipe may move the selection once;
+        /// Set to true, a swipe may move the selection once;
         /// Scrollview_Scrolled clears it after one move.
         /// </summary>
         public bool StartScroll
         {
-            get => _stopScroll;
-            set => SetProperty(ref _stopScroll, value);
+            get => _startScroll;
+            set => SetProperty(ref _startScroll, value);
         }
 
         public bool IsCondimentExist
