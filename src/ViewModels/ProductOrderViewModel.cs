@@ -122,7 +122,7 @@ namespace talreZa.Commerce.App.ViewModels
             set => SetProperty(ref _quantity, value);
         }
 
-        public bool UpdatMode
+        public bool UpdateMode
         {
             get => _updateMode;
             set => SetProperty(ref _updateMode, value);
