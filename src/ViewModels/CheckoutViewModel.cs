@@ -793,11 +793,11 @@ namespace talreZa.Commerce.App.ViewModels
                 // a slot is left before closing.
                 ShippingOption.PickupTime = hours.First() + ":" + minutes.First();
                 var displaytime = DateTime.Today.Add(ParseTime(ShippingOption.PickupTime)).ToString("hh:mm");
-                int hourformat;
-                int.TryParse(hours.First(), out hourformat);
+                int firstHour;
+                int.TryParse(hours.First(), out firstHour);
                 // The display uses 12-hour digits with an AM or PM suffix, as SetPickup shows it,
                 // so 14:30 shows as "02:30 PM".
-                if (hourformat < 12)
+                if (firstHour < 12)
                     displaytime += " AM";
                 else
                     displaytime += " PM";
