@@ -491,8 +491,6 @@ namespace talreZa.Commerce.App.ViewModels
 								//then default selection of PickupTime will be start of ExcludeTradingTimeTo
 								if (!string.IsNullOrEmpty(Settings.ExcludeTradingTimeFrom) && !string.IsNullOrEmpty(Settings.ExcludeTradingTimeTo))
 								{
-									var excludedfrom = ParseTime(Settings.ExcludeTradingTimeFrom);
-									var excludedto = ParseTime(Settings.ExcludeTradingTimeTo);
 										// The excluded window is half-open and holds the pickup with
 										// its lead minutes. A time equal to ExcludeTradingTimeFrom is
 										// moved to ExcludeTradingTimeTo, while one equal to
