@@ -208,10 +208,10 @@ public class ShoppingCartViewModel : BaseViewModel
         // record.
         if (eventArgs.ItemType == ItemType.GroupHeader)
         {
-            var itemInGroup = ((GroupResult)eventArgs.DataItem).Items.ToList<CartItemModel>();
-            if (itemInGroup != null)
+            var itemsInGroup = ((GroupResult)eventArgs.DataItem).Items.ToList<CartItemModel>();
+            if (itemsInGroup != null)
             {
-                cartItem = itemInGroup.First();
+                cartItem = itemsInGroup.First();
             }
         }
 
