@@ -308,11 +308,11 @@ public partial class ProductView : ContentView
         label.Style = (Style)LookupResource("LabelProductDetail");
         grid.Children.Add(label);
 
-        Label label2 = new Label();
-        Grid.SetColumn(label2, 2);
-        label2.SetBinding(Label.TextProperty, "PriceCaption");
-        label2.Style = (Style)LookupResource("LabelProductDetailPrice");
-        grid.Children.Add(label2);
+        Label priceLabel = new Label();
+        Grid.SetColumn(priceLabel, 2);
+        priceLabel.SetBinding(Label.TextProperty, "PriceCaption");
+        priceLabel.Style = (Style)LookupResource("LabelProductDetailPrice");
+        grid.Children.Add(priceLabel);
 
         SfCheckBox sfCheckBox = new SfCheckBox();
         Grid.SetColumn(sfCheckBox, 3);
