@@ -58,8 +58,8 @@ public partial class PaymentView : ContentView
 				}
 				else if (e.Url.Contains("?message="))
 				{
-					string value2 = e.Url.Substring(e.Url.IndexOf("message=")).Replace("message=", "");
-					((PaymentViewModel)BindingContext).PaymentFailed(value2);
+					string message = e.Url.Substring(e.Url.IndexOf("message=")).Replace("message=", "");
+					((PaymentViewModel)BindingContext).PaymentFailed(message);
 					e.Cancel = true;
 				}
 			}
