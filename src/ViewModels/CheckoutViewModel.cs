@@ -491,8 +491,6 @@ namespace talreZa.Commerce.App.ViewModels
 								//then default selection of PickupTime will be start of ExcludeTradingTimeTo
 								if (!string.IsNullOrEmpty(Settings.ExcludeTradingTimeFrom) && !string.IsNullOrEmpty(Settings.ExcludeTradingTimeTo))
 								{
-									var excludedfrom = ParseTime(Settings.ExcludeTradingTimeFrom);
-									var excludedto = ParseTime(Settings.ExcludeTradingTimeTo);
 										// The excluded window is half-open and holds the pickup with
 										// its lead minutes. A time equal to ExcludeTradingTimeFrom is
 										// moved to ExcludeTradingTimeTo, while one equal to
@@ -578,9 +576,9 @@ namespace talreZa.Commerce.App.ViewModels
 				var startMinute = 0;
 				if (!string.IsNullOrEmpty(Settings.StartTradingTime))
 				{
-					var tplstartTime = ParseTime(Settings.StartTradingTime);
-					startHour = tplstartTime.Hours;
-					startMinute = tplstartTime.Minutes;
+					var startTime = ParseTime(Settings.StartTradingTime);
+					startHour = startTime.Hours;
+					startMinute = startTime.Minutes;
 				}
 
 				var endHour = 0;
@@ -599,9 +597,9 @@ namespace talreZa.Commerce.App.ViewModels
 				var excludeToMinute = 0;
 				if (!string.IsNullOrEmpty(Settings.ExcludeTradingTimeTo))
 				{
-					var tplexcludedto = ParseTime(Settings.ExcludeTradingTimeTo);
-					excludeToHour = tplexcludedto.Hours;
-					excludeToMinute = tplexcludedto.Minutes;
+					var excludeTo = ParseTime(Settings.ExcludeTradingTimeTo);
+					excludeToHour = excludeTo.Hours;
+					excludeToMinute = excludeTo.Minutes;
 				}
 
 				// Only a pickup on the server's date is limited by the current time. Later days
@@ -793,11 +791,11 @@ namespace talreZa.Commerce.App.ViewModels
                 // a slot is left before closing.
                 ShippingOption.PickupTime = hours.First() + ":" + minutes.First();
                 var displaytime = DateTime.Today.Add(ParseTime(ShippingOption.PickupTime)).ToString("hh:mm");
-                int hourformat;
-                int.TryParse(hours.First(), out hourformat);
+                int firstHour;
+                int.TryParse(hours.First(), out firstHour);
                 // The display uses 12-hour digits with an AM or PM suffix, as SetPickup shows it,
                 // so 14:30 shows as "02:30 PM".
-                if (hourformat < 12)
+                if (firstHour < 12)
                     displaytime += " AM";
                 else
                     displaytime += " PM";

@@ -120,18 +120,18 @@ public class ShoppingCartViewModel : BaseViewModel
             // ToList never returns null, so this is always true, even when no rows match.
             if (removedCartItems != null)
             {
-                var RemainingUserId = 0;
-                int.TryParse(Models.Settings.UserId, out RemainingUserId);
+                var userId = 0;
+                int.TryParse(Models.Settings.UserId, out userId);
                 try
                 {
-                    var result = await _shoppingService.DeleteShoppingCart(cartId, RemainingUserId);
+                    var result = await _shoppingService.DeleteShoppingCart(cartId, userId);
                     if (result != null)
                     {
                         // Every condiment row of the item is removed locally only after the
                         // service returns a non-null result.
-                        foreach (var rcart in removedCartItems)
+                        foreach (var removedItem in removedCartItems)
                         {
-                            CartItems.Remove(rcart);
+                            CartItems.Remove(removedItem);
                         }
 
                         if (CartItems.Count == 0)
@@ -143,14 +143,14 @@ public class ShoppingCartViewModel : BaseViewModel
                             CartPreviewText = "Review / adjust your order & proceed to checkout";
                         }
                         /* Update the item total amount of the cart page after removing an item*/
-                        List<string> removedCartItemList = new List<string>();
+                        List<string> countedIds = new List<string>();
                         // Each item ID is counted once: condiment prices from all its rows are
                         // summed, then multiplied by quantity. For Price 5, condiments "$1.50" and
                         // "$0.50", Quantity 2: 2 * (5 + 2) = 14.
                         decimal totalAmount = 0;
                         foreach (var cartItem in CartItems)
                         {
-                            if (!removedCartItemList.Any(x => x == cartItem.ID.ToString()))
+                            if (!countedIds.Any(x => x == cartItem.ID.ToString()))
                             {
                                 decimal condimentPrice = 0;
                                 var cartItemList = CartItems.Where(x => x.ID == cartItem.ID).ToList();
@@ -170,7 +170,7 @@ public class ShoppingCartViewModel : BaseViewModel
                                 }
 
                                 totalAmount = totalAmount + ((cartItem.Quantity * (cartItem.Price + condimentPrice)));
-                                removedCartItemList.Add(cartItem.ID.ToString());
+                                countedIds.Add(cartItem.ID.ToString());
                             }
                         }
                         // The new total goes to subscribers by message because the total label is
@@ -208,10 +208,10 @@ public class ShoppingCartViewModel : BaseViewModel
         // record.
         if (eventArgs.ItemType == ItemType.GroupHeader)
         {
-            var itemInGroup = ((GroupResult)eventArgs.DataItem).Items.ToList<CartItemModel>();
-            if (itemInGroup != null)
+            var itemsInGroup = ((GroupResult)eventArgs.DataItem).Items.ToList<CartItemModel>();
+            if (itemsInGroup != null)
             {
-                cartItem = itemInGroup.First();
+                cartItem = itemsInGroup.First();
             }
         }
 

@@ -19,17 +19,17 @@ namespace talreZa.Commerce.App.Views
             // Guarded so a second call never adds a duplicate "ID" grouping; cart rows that share
             // an ID fall under one group header, which holds the item line while the rows list its
             // condiments.
-            if (!this.cart.DataSource.GroupDescriptors.Any(x => { return (string)x.PropertyName == "ID"; }))
+            if (!this.cart.DataSource.GroupDescriptors.Any(x => { return x.PropertyName == "ID"; }))
             {
                 this.cart.DataSource.GroupDescriptors.Add(new Syncfusion.Maui.DataSource.GroupDescriptor()
                 {
                     PropertyName = "ID",
-                    KeySelector = (object obj1) =>
+                    KeySelector = (object record) =>
                     {
-                        var Record = obj1 as talreZa.Commerce.App.Models.CartItemModel;
+                        var cartItem = record as talreZa.Commerce.App.Models.CartItemModel;
                         // The cast yields null for any record that is not a CartItemModel, and
                         // reading ID then throws.
-                        return Record.ID;
+                        return cartItem.ID;
                     },
                 });
             }
