@@ -174,14 +174,12 @@ namespace talreZa.Commerce.App.ViewModels
                 }
 
             }
-            catch (OperationCanceledException cex)
+            catch (OperationCanceledException)
             {
-                var allrdythere = cex;
                 await Application.Current.MainPage.DisplayAlert("Registration", "Registration timeout, please try again later", "OK");
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                var alreadyThere = ex;
                 await Application.Current.MainPage.DisplayAlert("Registration", $"You have internet outage issue, please try again later or fix the connection problem", "OK");
             }
         }
