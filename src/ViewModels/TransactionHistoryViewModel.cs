@@ -20,7 +20,7 @@ namespace talreZa.Commerce.App.ViewModels
         private string _receiptOrderId;
         private string _message;
         private bool _sendSuccess;
-        private bool _sendfail;
+        private bool _sendFail;
         private bool _sendEnabled = true;
         private ILoyaltyService _loyaltyService;
 
@@ -48,8 +48,8 @@ namespace talreZa.Commerce.App.ViewModels
         }
         public bool SendFail
         {
-            get => _sendfail;
-            set => SetProperty(ref _sendfail, value); 
+            get => _sendFail;
+            set => SetProperty(ref _sendFail, value); 
         }
         public string ReceiptOrderId
         {
