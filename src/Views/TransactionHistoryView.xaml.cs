@@ -17,7 +17,7 @@ public partial class TransactionHistoryView : ContentView
 		receiptNumberColumn.HeaderTemplate = ReceiptNumberHeaderTemplate;
 		receiptNumberColumn.CellTemplate = CreateLoadDataTemplate();
 		transactionTypeColumn.HeaderTemplate = CreateTransactionHeaderTemplate();
-		transactionTypeColumn.CellTemplate = new DataTemplate(new er { parentValues = new object[] { dataGrid, this } }.LoadDataTemplate);
+		transactionTypeColumn.CellTemplate = new DataTemplate(new TransactionTypeCell { parentValues = new object[] { dataGrid, this } }.LoadDataTemplate);
 		totalAmountColumn.HeaderTemplate = CreateAmountHeaderTemplate();
 		totalAmountColumn.CellTemplate = new DataTemplate(LoadTotalAmountTemplate);
 		receiptColumn.HeaderTemplate = CreateSelectedItemTemplate();
@@ -176,7 +176,7 @@ public partial class TransactionHistoryView : ContentView
         return null;
     }
 
-    private sealed partial class er
+    private sealed partial class TransactionTypeCell
     {
         internal object[] parentValues;
 
