@@ -373,10 +373,10 @@ public partial class TransactionHistoryView : ContentView
             var receiptButton = new SfButton
             {
                 ShowIcon = true,
-                ImageSource = (ImageSource)((IMarkupExtension)new ImageResourceExtension
+                ImageSource = (ImageSource)new ImageResourceExtension
                 {
                     Source = "talreZa.Commerce.App.Resources.AppIcon.receipt_icon.png"
-                }).ProvideValue(null),
+                }.ProvideValue(null),
                 Background = new SolidColorBrush((Color)FindStaticResource("BackgroundPrimary")),
                 VerticalOptions = LayoutOptions.FillAndExpand,
                 HorizontalOptions = LayoutOptions.FillAndExpand,
