@@ -485,8 +485,8 @@ public class CustomerViewModel : BaseViewModel
                 // The server writes the points with a dot whatever the device culture. If parsing
                 // fails, the value stays 0 and the balance shows 0. Convert.ToInt32 rounds to even,
                 // so "12.5" becomes 12 and "13.5" becomes 14.
-                decimal.TryParse(VerifiedPoint.LoyaltyPoints, NumberStyles.Number, CultureInfo.InvariantCulture, out decimal myIntValue);
-                CurrentPoints = Convert.ToInt32(myIntValue);
+                decimal.TryParse(VerifiedPoint.LoyaltyPoints, NumberStyles.Number, CultureInfo.InvariantCulture, out decimal points);
+                CurrentPoints = Convert.ToInt32(points);
 
                 // Title-cases the stored names with fixed en-AU rules, so "jane doe" becomes "Jane
                 // Doe" whatever the device culture.
