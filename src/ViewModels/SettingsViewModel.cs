@@ -89,10 +89,10 @@ public class SettingsViewModel : BaseViewModel
             SetBusyIndicator(true);
 
             // request delete account
-            var requestDetAccountResult = await _settingService.RequestDeleteAccount();
-            if (!string.IsNullOrEmpty(requestDetAccountResult))
+            var requestDeleteAccountResult = await _settingService.RequestDeleteAccount();
+            if (!string.IsNullOrEmpty(requestDeleteAccountResult))
             {
-                DeleteAccountToken = requestDetAccountResult;
+                DeleteAccountToken = requestDeleteAccountResult;
                 IsRequestDeleteAccount = true;
                 IsConfirmDeleteAccount = false;
             }
@@ -117,10 +117,10 @@ public class SettingsViewModel : BaseViewModel
             if (string.IsNullOrEmpty(Settings.UserPhone))
             {
                 // get from local by user id
-                var sqluniqueUser = await _storageService.GetUniqueUserAsync(Settings.UserId);
-                if (sqluniqueUser != null)
+                var storedUser = await _storageService.GetUniqueUserAsync(Settings.UserId);
+                if (storedUser != null)
                 {
-                    Settings.UserPhone = sqluniqueUser.Phone;
+                    Settings.UserPhone = storedUser.Phone;
                 }
             }
 
