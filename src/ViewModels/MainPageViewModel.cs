@@ -193,7 +193,7 @@ namespace talreZa.Commerce.App.ViewModels
                             TabbedPage curPage = currentPage as TabbedPage;
                             // Colours are read from the first merged resource dictionary, which
                             // must define the key used.
-                            var colors = Application.Current.Resources.MergedDictionaries.FirstOrDefault() as ResourceDictionary;
+                            var colors = Application.Current.Resources.MergedDictionaries.FirstOrDefault();
                             Color color = colors["WhiteBackground"] as Color;
                             (curPage.BindingContext as TabbedPageViewModel).SetWebViewBackgroundColor(color);
                         }
@@ -215,7 +215,7 @@ namespace talreZa.Commerce.App.ViewModels
                         if (currentPage != null && currentPage is TabbedPage)
                         {
                             TabbedPage curPage = currentPage as TabbedPage;
-                            var colors = Application.Current.Resources.MergedDictionaries.FirstOrDefault() as ResourceDictionary;
+                            var colors = Application.Current.Resources.MergedDictionaries.FirstOrDefault();
                             Color color = colors["BackgroundPrimary"] as Color;
                             (curPage.BindingContext as TabbedPageViewModel).SetWebViewBackgroundColor(color);
                         }
@@ -296,7 +296,7 @@ namespace talreZa.Commerce.App.ViewModels
                             // each time Home is shown.
                             vm.UserAuthenticated = Settings.IsLoggedIn;
                             //WhiteBackground
-                            var colors = Application.Current.Resources.MergedDictionaries.FirstOrDefault() as ResourceDictionary;
+                            var colors = Application.Current.Resources.MergedDictionaries.FirstOrDefault();
                             Color color = colors["WhiteBackground"] as Color;
                             (curPage.BindingContext as TabbedPageViewModel).SetWebViewBackgroundColor(color);
                         }
