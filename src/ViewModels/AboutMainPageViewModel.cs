@@ -82,16 +82,16 @@ public class AboutMainPageViewModel : BaseViewModel
             SettingsViewModel.Active = false;
 
             // RESET THE SETTING BACK TO INDEX ZERO!
-            ContentPage _contentPage = null;
+            ContentPage contentPage = null;
             // A missing or null MainPage entry skips the tab reset, and the state change above
             // still applies.
             if (App.PageContents.ContainsKey("MainPage"))
             {
-                _contentPage = App.PageContents["MainPage"];
-                if(_contentPage != null)
+                contentPage = App.PageContents["MainPage"];
+                if(contentPage != null)
                 {
-                    (_contentPage as TabbedPage)?.SetTabviewIndex(0); // fall back to zero
-                    (_contentPage as TabbedPage)?.SetContentTabview();
+                    (contentPage as TabbedPage)?.SetTabviewIndex(0); // fall back to zero
+                    (contentPage as TabbedPage)?.SetContentTabview();
                 }
             }
         }
