@@ -22,7 +22,7 @@ public partial class SpecialsPage : ContentView
                 // parse as absolute still load inside the view.
                 if (uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps)
                 {
-                    try { Launcher.OpenAsync(new Uri(e.Url)); } catch (Exception ex) { _ = ex; }
+                    try { Launcher.OpenAsync(new Uri(e.Url)); } catch (Exception) { }
                     e.Cancel = true;
                 }
             }
