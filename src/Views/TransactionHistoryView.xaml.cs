@@ -17,7 +17,7 @@ public partial class TransactionHistoryView : ContentView
 		receiptNumberColumn.HeaderTemplate = ReceiptNumberHeaderTemplate;
 		receiptNumberColumn.CellTemplate = CreateLoadDataTemplate();
 		transactionTypeColumn.HeaderTemplate = CreateTransactionHeaderTemplate();
-		transactionTypeColumn.CellTemplate = new DataTemplate(new er { parentValues = new object[] { dataGrid, this } }.LoadDataTemplate);
+		transactionTypeColumn.CellTemplate = new DataTemplate(new TransactionTypeCell { parentValues = new object[] { dataGrid, this } }.LoadDataTemplate);
 		totalAmountColumn.HeaderTemplate = CreateAmountHeaderTemplate();
 		totalAmountColumn.CellTemplate = new DataTemplate(LoadTotalAmountTemplate);
 		receiptColumn.HeaderTemplate = CreateSelectedItemTemplate();
@@ -176,7 +176,7 @@ public partial class TransactionHistoryView : ContentView
         return null;
     }
 
-    private sealed partial class er
+    private sealed partial class TransactionTypeCell
     {
         internal object[] parentValues;
 
@@ -373,10 +373,10 @@ public partial class TransactionHistoryView : ContentView
             var receiptButton = new SfButton
             {
                 ShowIcon = true,
-                ImageSource = (ImageSource)((IMarkupExtension)new ImageResourceExtension
+                ImageSource = (ImageSource)new ImageResourceExtension
                 {
                     Source = "talreZa.Commerce.App.Resources.AppIcon.receipt_icon.png"
-                }).ProvideValue(null),
+                }.ProvideValue(null),
                 Background = new SolidColorBrush((Color)FindStaticResource("BackgroundPrimary")),
                 VerticalOptions = LayoutOptions.FillAndExpand,
                 HorizontalOptions = LayoutOptions.FillAndExpand,
