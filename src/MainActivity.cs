@@ -31,7 +31,7 @@ namespace talreZa.Commerce.App
         private string[] permissionsToRequest = { Manifest.Permission.PostNotifications };
         public static string CHANNEL_ID = "talreza-notification";
         public static int NOTIFICATION_ID = 0;
-        public static int REQUEST_POST_NOTIFICATIONS = 10023;
+        public const int REQUEST_POST_NOTIFICATIONS = 10023;
         public static string POST_NOTIFICATIONS_PERMISSION = Manifest.Permission.PostNotifications;
 
         private static int ANDROID_BUILD_VERSION_TIRAMISU = 33;
@@ -111,7 +111,7 @@ namespace talreZa.Commerce.App
             base.OnRequestPermissionsResult(requestCode, permissions, grantResults);
             switch (requestCode)
             {
-                case 10023:
+                case REQUEST_POST_NOTIFICATIONS:
                     if (grantResults.Length == 0)
                     {
                         Android.Util.Log.Info("error", "User interaction was cancelled.");
