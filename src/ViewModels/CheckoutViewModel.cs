@@ -609,7 +609,7 @@ namespace talreZa.Commerce.App.ViewModels
 				var startingHour = ShippingOption.PickupDate.Hour;
 				var startingMinute = ShippingOption.PickupDate.Minute;
 
-				int mod = 0;
+				int firstMinute = 0;
 				int minutesincrement = Settings.PickupTimeIncrement;
 
 				//To decide on what time selection to show
@@ -628,7 +628,7 @@ namespace talreZa.Commerce.App.ViewModels
 					startingMinute = ServerCurrentTime.Minute;
 				}
 
-				mod = startingMinute;
+				firstMinute = startingMinute;
 
 				if (isToday)
                 {
@@ -654,24 +654,24 @@ namespace talreZa.Commerce.App.ViewModels
                     }
 
 					//Current time check
-					mod = startingMinute;
+					firstMinute = startingMinute;
 					// Rounds up to the increment, for example minute 37 with an increment of 15
-					// becomes 45. On other days mod keeps the start trading minute unrounded.
+					// becomes 45. On other days firstMinute keeps the start trading minute unrounded.
 					if (startingMinute % minutesincrement != 0)
 					{
-						mod = minutesincrement * ((startingMinute / minutesincrement) + 1);
+						firstMinute = minutesincrement * ((startingMinute / minutesincrement) + 1);
 					}
 
 				}
 
-				// Lead minutes carry into hours as often as needed. For example, a mod of 50 plus
-				// 30 gives 80, which becomes hour plus 1 and mod 20.
-				mod += Settings.PickupTimeAdditional;
+				// Lead minutes carry into hours as often as needed. For example, a first minute of 50 plus
+				// 30 gives 80, which becomes hour plus 1 and minute 20.
+				firstMinute += Settings.PickupTimeAdditional;
 
-				while (mod >= 60)
+				while (firstMinute >= 60)
 				{
 					startingHour = startingHour + 1;
-					mod = mod - 60;
+					firstMinute = firstMinute - 60;
                 }
 
 				// Hours run up to endHour, which is left out when closing is on its full hour, and
@@ -748,10 +748,10 @@ namespace talreZa.Commerce.App.ViewModels
 				}
 
                 bool isfirsttime = true;
-                // The first minute is mod itself; after that the increment is added each step,
-                // stopping before 60. With mod 20 and increment 15 this gives 20, 35, 50. With mod
+                // The list starts at firstMinute; after that the increment is added each step,
+                // stopping before 60. With firstMinute 20 and increment 15 this gives 20, 35, 50. With firstMinute
                 // 0 it gives 00, 15, 30, 45. The same minute list serves every hour.
-                for (int min = mod; min < 60;)
+                for (int min = firstMinute; min < 60;)
 				{
 					// The increment is read again from Settings here. A zero increment would loop
 					// forever.
