@@ -1701,127 +1701,97 @@ namespace talreZa.Commerce.App.ViewModels
             var added = false;
             try
             {
-                // An existing cart row for the same product counts as a match only when its
-                // condiment set is exactly the selected set. Both counts must be equal and every
-                // existing condiment must appear among the selected ones, matched by group and
-                // CondimentID.
-                CartItemModel existingItem = this.ShoppingCartViewModel.CartItems.Where(c => c.ProductId == this.ProductOrderViewModel.SelectedItem.Id).FirstOrDefault();
                 ObservableCollection<CartItem> condimentItems = new ObservableCollection<CartItem>();
-                if (existingItem != null)
+
+                CartItemModel cartItemModel = new CartItemModel()
                 {
-                    var condimentAssocCount = 0;
-                    foreach (var cond in existingItem.Condiments)
-                    {
-                        if (this.ProductOrderViewModel.SelectedItem.SelectedCondiment.Any(x => x.CondimentGroupId == cond.CondimentGroupId &&
-                            x.CondimentID == cond.CondimentID))
-                        {
-                            condimentAssocCount++;
-                        }
-                    }
+                    ProductId = this.ProductOrderViewModel.SelectedItem.Id,
+                    Quantity = this.ProductOrderViewModel.SelectedItem.Quantity,
+                    CustomerId = CustomerId
+                };
 
-                    // For example, an existing row with condiments {A, B} and a selection of {A,
-                    // B} is a match. A selection of {A} or {A, C} is not, so existingItem is reset
-                    // and the item goes through as a new cart line.
-                    if (!(existingItem.Condiments.Count == this.ProductOrderViewModel.SelectedItem.SelectedCondiment.Count
-                        && condimentAssocCount == existingItem.Condiments.Count))
-                    {
-                        existingItem = null;
-                    }
-                }
-
-                // The request is sent whether or not a matching row exists, so the quantity added
-                // reaches the service either way.
+                // condimentItems is built here but is not passed to AddProductToCart below.
+                // Only cartItemModel is sent.
+                if (this.ProductOrderViewModel.SelectedItem.SelectedCondiment.Count > 0)
                 {
-                    CartItemModel cartItemModel = new CartItemModel()
+                    foreach (var cond in this.ProductOrderViewModel.SelectedItem.SelectedCondiment)
                     {
-                        ProductId = this.ProductOrderViewModel.SelectedItem.Id,
-                        Quantity = this.ProductOrderViewModel.SelectedItem.Quantity,
-                        CustomerId = CustomerId
-                    };
-
-                    // condimentItems is built here but is not passed to AddProductToCart below.
-                    // Only cartItemModel is sent.
-                    if (this.ProductOrderViewModel.SelectedItem.SelectedCondiment.Count > 0)
-                    {
-                        foreach (var cond in this.ProductOrderViewModel.SelectedItem.SelectedCondiment)
-                        {
-                            var cartItem = new CartItem()
-                            {
-                                ProductId = this.ProductOrderViewModel.SelectedItem.Id,
-                                ProductName = this.ProductOrderViewModel.SelectedItem.Description,
-                                Quantity = this.ProductOrderViewModel.SelectedItem.Quantity,
-                                Price = this.ProductOrderViewModel.SelectedItem.Price,
-                                ItemTotal = this.ProductOrderViewModel.SelectedItem.ItemTotal,
-                                CondimentName = cond.Description,
-                                CondimentPrice = "$" + cond.Price.ToString("###,##0.00"),
-                                CondimentTotalPrice = "$" + ((decimal)this.ProductOrderViewModel.SelectedItem.Quantity * cond.Price).ToString("###,##0.00"),
-                                CondimentGroupId = cond.CondimentGroupId
-                            };
-
-                            foreach (var selectedCondiment in this.ProductOrderViewModel.SelectedItem.SelectedCondiment)
-                            {
-                                cartItem.Condiments.Add(new CondimentItem()
-                                {
-                                    UID = selectedCondiment.UID,
-                                    CondimentGroupId = selectedCondiment.CondimentGroupId,
-                                    CondimentID = selectedCondiment.CondimentID,
-                                    Description = selectedCondiment.Description,
-                                    PLUID = selectedCondiment.PLUID,
-                                    Price = selectedCondiment.Price
-                                });
-
-                            }
-                            condimentItems.Add(cartItem);
-
-                            cartItemModel.Condiments.Add(new CondimentItemModel()
-                            {
-                                UID = cond.UID,
-                                CondimentID = cond.CondimentID,
-                                Description = cond.Description,
-                                PLUID = cond.PLUID,
-                                Price = cond.Price,
-                                CondimentGroupId = cond.CondimentGroupId,
-                            });
-
-                        }
-                    }
-                    else
-                    {
-                        condimentItems.Add(new CartItem()
+                        var cartItem = new CartItem()
                         {
                             ProductId = this.ProductOrderViewModel.SelectedItem.Id,
                             ProductName = this.ProductOrderViewModel.SelectedItem.Description,
                             Quantity = this.ProductOrderViewModel.SelectedItem.Quantity,
                             Price = this.ProductOrderViewModel.SelectedItem.Price,
-                            ItemTotal = this.ProductOrderViewModel.SelectedItem.ItemTotal
+                            ItemTotal = this.ProductOrderViewModel.SelectedItem.ItemTotal,
+                            CondimentName = cond.Description,
+                            CondimentPrice = "$" + cond.Price.ToString("###,##0.00"),
+                            CondimentTotalPrice = "$" + ((decimal)this.ProductOrderViewModel.SelectedItem.Quantity * cond.Price).ToString("###,##0.00"),
+                            CondimentGroupId = cond.CondimentGroupId
+                        };
+
+                        foreach (var selectedCondiment in this.ProductOrderViewModel.SelectedItem.SelectedCondiment)
+                        {
+                            cartItem.Condiments.Add(new CondimentItem()
+                            {
+                                UID = selectedCondiment.UID,
+                                CondimentGroupId = selectedCondiment.CondimentGroupId,
+                                CondimentID = selectedCondiment.CondimentID,
+                                Description = selectedCondiment.Description,
+                                PLUID = selectedCondiment.PLUID,
+                                Price = selectedCondiment.Price
+                            });
+
+                        }
+                        condimentItems.Add(cartItem);
+
+                        cartItemModel.Condiments.Add(new CondimentItemModel()
+                        {
+                            UID = cond.UID,
+                            CondimentID = cond.CondimentID,
+                            Description = cond.Description,
+                            PLUID = cond.PLUID,
+                            Price = cond.Price,
+                            CondimentGroupId = cond.CondimentGroupId,
                         });
+
                     }
-
-                    var result = await _shoppingCartService.AddProductToCart(cartItemModel);
-
-                    if (result != null)
+                }
+                else
+                {
+                    condimentItems.Add(new CartItem()
                     {
-                        // A Forbidden status means the session has expired. The user is logged out
-                        // and sent home, and the cart is not reloaded.
-                        if (result.StatusCode == talreZa.Commerce.App.Services.StatusCode.Forbidden)
-                        {
-                            await Application.Current.MainPage.DisplayAlert("Login Required",
-                                "Your session has expired. Please re-login.", "OK");
-                            await _settingService.HandleForceLogout();
-                            await NavigateToHome(true);
-                        }
-                        else
-                        {
-                            // After a successful add, the cart is fetched again so that CartItems,
-                            // totals and the badge reflect the server state.
-                            added = true;
-                            await LoadShoppingCart();
-                        }
+                        ProductId = this.ProductOrderViewModel.SelectedItem.Id,
+                        ProductName = this.ProductOrderViewModel.SelectedItem.Description,
+                        Quantity = this.ProductOrderViewModel.SelectedItem.Quantity,
+                        Price = this.ProductOrderViewModel.SelectedItem.Price,
+                        ItemTotal = this.ProductOrderViewModel.SelectedItem.ItemTotal
+                    });
+                }
+
+                var result = await _shoppingCartService.AddProductToCart(cartItemModel);
+
+                if (result != null)
+                {
+                    // A Forbidden status means the session has expired. The user is logged out
+                    // and sent home, and the cart is not reloaded.
+                    if (result.StatusCode == talreZa.Commerce.App.Services.StatusCode.Forbidden)
+                    {
+                        await Application.Current.MainPage.DisplayAlert("Login Required",
+                            "Your session has expired. Please re-login.", "OK");
+                        await _settingService.HandleForceLogout();
+                        await NavigateToHome(true);
                     }
                     else
                     {
-                        await Application.Current.MainPage.DisplayAlert("Add to Cart", "Cannot add the item to the cart. Please try again later.", "OK");
+                        // After a successful add, the cart is fetched again so that CartItems,
+                        // totals and the badge reflect the server state.
+                        added = true;
+                        await LoadShoppingCart();
                     }
+                }
+                else
+                {
+                    await Application.Current.MainPage.DisplayAlert("Add to Cart", "Cannot add the item to the cart. Please try again later.", "OK");
                 }
             }
             catch (Exception ex)
